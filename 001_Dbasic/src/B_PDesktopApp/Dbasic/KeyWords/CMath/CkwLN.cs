@@ -1,0 +1,23 @@
+using System;
+using Dbasic;
+using Dbasic.KeyWords;
+
+namespace Dbasic.KeyWords.CMath
+{
+    public class CkwLN : CkeyWords
+    {
+        public CkwLN(CRunner CRunner) : base(CRunner)
+        {
+        }
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            place.WordI++;
+            RunReturn rr = this.CRunner.RunCode(place, false, true, ref locals);
+            place = rr.place;
+            place.WordI++;
+            double number = rr.vDouble;
+
+            return new MethodReturn(place, Math.Log(number).ToString(CRunner.cul), 0);
+        }
+    }
+}

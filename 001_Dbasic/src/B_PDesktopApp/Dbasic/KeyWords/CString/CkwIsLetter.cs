@@ -1,0 +1,22 @@
+using System;
+using Dbasic;
+using Dbasic.KeyWords;
+
+namespace Dbasic.KeyWords.CString
+{
+    public class CkwIsLetter : CkeyWords
+    {
+        public CkwIsLetter(CRunner CRunner):base(CRunner)
+        {
+        }
+
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            place.WordI++;
+            RunReturn rr = this.CRunner.RunCode(place, true, true, ref locals);
+            place = rr.place;
+            place.WordI++;
+            return new MethodReturn(place, char.IsLetter(rr.vString[0]).ToString(CRunner.cul).ToLower(), 0);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using Dbasic;
+
+namespace Dbasic.KeyWords
+{
+    public class CkwSelect : CkeyWords
+    {
+        public CkwSelect(CRunner CRunner):base(CRunner)
+        {
+        }
+
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            RunReturn rr;
+            int i = this.CRunner.GetWord(place.LineI, place.WordI).Level;
+            int max= (int) this.CRunner.alGotoWords[i];
+            rr = this.CRunner.RunCode(place, true, true, ref locals);
+            place = rr.place;
+            string value2 = rr.vString;
+
+            Word.WordType wwwwt = rr.word.wordType;
+            string wN;
+            string value1;
+            for (int j = 1; j < max; )
+            {
+                wN = (string)this.CRunner.alGotoWords[i + j];
+                place=(Place)this.CRunner.alGotoWords[i + j + 1];
+                j = j + 2;
+                if (wN == "end select") break;
+
+                while (true)
+                {
+                    rr = this.CRunner.RunCode(place, true, true, ref locals);
+                    place = rr.place;
+                    value1 = rr.vString;
+                    if (rr.word.Value == "else")
+                    {
+                        value1 = value2;
+                        place.WordI++;
+                    }
+
+                    if (value2 == "0" || value1 == "0")
+                    {
+                        if ((value2 == "" && wwwwt == Word.WordType.Variable) || (value1 == "" && rr.word.wordType == Word.WordType.Variable))
+                        {
+                            value1 = value2;
+                        }
+                    }
+
+                    if (value2 == value1)
+                    {
+                        place.LineI++;
+                        place.WordI = -1;
+                        rr = this.CRunner.RunCode(place, true, false, ref locals);
+                        place = (Place)this.CRunner.alGotoWords[i + max];
+                        return new MethodReturn(place);
+                    }
+                    if (!this.CRunner.CheckNextWord(place)) break;
+                    if (this.CRunner.nextWord(false,ref place).Value != ",") break;
+                    place.WordI++;
+                }
+            }
+
+            return new MethodReturn(place);
+        }
+    }
+}

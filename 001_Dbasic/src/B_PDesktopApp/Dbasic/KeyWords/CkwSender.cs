@@ -1,0 +1,47 @@
+using Dbasic;
+using Dbasic.Controls;
+using Dbasic.KeyWords;
+
+namespace Dbasic.KeyWords
+{
+    public class CkwSender : CkeyWords
+    {
+        public CkwSender(CRunner CRunner):base(CRunner)
+        {
+        }
+
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            string sender = (string)locals.Reg["sender"];
+
+            if (!this.CRunner.CheckNextWord(place) || this.CRunner.nextWord(false, ref place).Value != ".")
+            {
+                return new MethodReturn(place, sender, 0);
+            }
+
+            Dbasic.Controls.CControls parent = ((WrapControl)this.CRunner.htControls[sender]).cControl;
+
+            bool CheckBeforeWord;
+            if (place.WordI == 0)
+            {
+                CheckBeforeWord = true;
+            }
+            else
+            {
+                string wO = this.CRunner.GetWord(place.LineI, place.WordI - 1).Value;
+                if (wO == "for" || wO == "then" || wO == "else")
+                {
+                    CheckBeforeWord = true;
+                }
+                else
+                {
+                    CheckBeforeWord = false;
+                }
+            }
+
+            MethodReturn mr = parent.Run(sender, place, CheckBeforeWord ,ref locals);
+            return mr;
+        }
+
+    }
+}

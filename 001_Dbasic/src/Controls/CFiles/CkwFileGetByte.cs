@@ -1,0 +1,23 @@
+using System.IO;
+
+namespace Dbasic.KeyWords.CFiles
+{
+    public class CkwFileGetByte : CkeyWords
+    {
+        public CkwFileGetByte(CRunner CRunner) : base(CRunner){}
+
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            place.WordI++;
+            string fileIO = CRunner.nextWord(true, ref place).Value;
+            place.WordI++;
+            RunReturn returnValue = CRunner.RunCode(place, false, true, ref locals);
+            place = returnValue.place;
+            long lngPosition = (long)returnValue.vDouble;
+            place.WordI++;
+            var fs = (FileStream)CRunner.htStreams[fileIO];
+            fs.Seek(lngPosition, SeekOrigin.Begin);
+            return new MethodReturn(place, fs.ReadByte().ToString(CRunner.cul), 0);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+// ReSharper disable UnusedAutoPropertyAccessor.Local
+
+namespace Dbasic.KeyWords.CMath
+{
+    public class CkwCos : CkeyWords
+    {
+        public CkwCos(CRunner CRunner) : base(CRunner) {  }
+
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            place.WordI++;
+            RunReturn returnValue = CRunner.RunCode(place, false, true, ref locals);
+            place = returnValue.place;
+            place.WordI++;
+            var dblValue = returnValue.vDouble;
+            return new MethodReturn(place, Math.Cos(dblValue).ToString(CRunner.cul), 0);
+        }
+    }
+}

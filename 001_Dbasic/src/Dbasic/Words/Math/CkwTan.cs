@@ -1,0 +1,22 @@
+using System;
+
+namespace Dbasic.KeyWords.CMath
+{
+    public class CkwTan : CkeyWords
+    {
+        public CkwTan(CRunner CRunner)
+            : base(CRunner)
+        {
+        }
+
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            place.WordI++;
+            RunReturn rr = CRunner.RunCode(place, false, true, ref locals);
+            place = rr.place;
+            place.WordI++;
+            double d = rr.vDouble;
+            return new MethodReturn(place, Math.Tan(d).ToString(CRunner.cul), 0);
+        }
+    }
+}

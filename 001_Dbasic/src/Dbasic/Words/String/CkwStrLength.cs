@@ -1,0 +1,19 @@
+namespace Dbasic.KeyWords.CString
+{
+    public class CkwStrLength : CkeyWords
+    {
+        public CkwStrLength(CRunner CRunner)
+            : base(CRunner)
+        {
+        }
+
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            place.WordI++;
+            RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+            place = rr.place;
+            place.WordI++;
+            return new MethodReturn(place, rr.vString.Length.ToString(CRunner.cul), 0);
+        }
+    }
+}

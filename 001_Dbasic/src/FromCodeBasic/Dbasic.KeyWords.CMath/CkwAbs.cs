@@ -1,0 +1,22 @@
+using System;
+
+namespace Dbasic.KeyWords.CMath
+{
+    public class CkwAbs : CkeyWords
+    {
+        public CkwAbs(CRunner CRunner)
+            : base(CRunner)
+        {
+
+        }
+        public override MethodReturn Method(Place place, ref Locals locals)
+        {
+            place.WordI++;
+            RunReturn cde = CRunner.RunCode(place, MATH, true, ref locals);
+
+            place = cde.place;
+            place.WordI++;
+            return new MethodReturn(place, Math.Abs(cde.vDouble).ToString(CRunner.cul), 0);
+        }
+    }
+}

@@ -1,0 +1,691 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Dbasic;
+using Dbasic.EnhancedControls;
+namespace Dbasic.Controls
+{
+    public class Cform:CControls
+    {
+        public Cform(Dbasic.CRunner CRunner) : base(CRunner) {
+        }
+        protected override MethodReturn Property(string name, Place place, bool assign, ref Locals locals)
+        {
+            WrapControl wc=(WrapControl)CRunner.htControls[name];
+            CEnhancedForm control;
+            Word v1;
+            string v;
+            RunReturn rr;
+            control = (CEnhancedForm)wc.control;
+            place.WordI+=1;
+            v1 = CRunner.nextWord(true, ref place);
+            v=v1.Value;
+            if(assign){place.WordI+=1;}
+            switch(v){
+                case "show":
+                    if(CRunner.mainForm==null){CRunner.mainForm=control;}
+                    control.MinimizeBox=false;
+                    if(!(control.hideEventAdded)){
+                        control.Closing += HideForm;
+                        control.hideEventAdded=true;
+                    }
+                    if(CRunner.htSubs.Contains(control.name+"_show")){Show(control);}
+                    if(CRunner.alFormsDisplayOrder.Count>0&&CRunner.alFormsDisplayOrder[CRunner.alFormsDisplayOrder.Count-1]==control){
+                        return new MethodReturn(place);//in case form is re-shown after being hidden
+                    }
+                    control.Show();
+                    if(CRunner.alFormsDisplayOrder.Count>0){((Form)CRunner.alFormsDisplayOrder[CRunner.alFormsDisplayOrder.Count-1]).Hide();}
+                    if(control==CRunner.mainForm){
+                        CRunner.alFormsDisplayOrder.Clear();
+                    }
+                    else{
+                        CRunner.alFormsDisplayOrder.Remove(control);
+                    }
+                    CRunner.alFormsDisplayOrder.Add(control);
+                    CRunner.shownForm           =(Form)control;
+                    control.activeState         =true;
+                    return new MethodReturn(place);
+                case "color":
+                    if(assign){
+                        control.BackColor=CRunner.GetColor(ref place,ref locals);
+                        control.graphics.FillRectangle(new SolidBrush(control.BackColor),0,0,control.Width,control.Height);
+                        control.Refresh();
+                        return new MethodReturn(place);
+                    }
+                    return new MethodReturn(place,control.BackColor.ToArgb().ToString(Dbasic.CRunner.cul));
+                case "image":
+                    if(assign){
+                        rr=CRunner.RunCode(place,true,true,ref locals);
+                        place=rr.place;
+                        if(rr.vString.Length==0){
+                            control.graphics.FillRectangle(new SolidBrush(control.BackColor),0,0,control.Width,control.Height);
+                        }else{
+                            LoadPicture(control,CRunner.BitmapFromString(rr.vString));
+                        }
+                        control.Refresh();
+                        return new MethodReturn(place);
+                    }
+                    CRunner.returnObject=control.ReturnImage;
+                    return new MethodReturn(place,"~"+control.name+".");
+                case "visible"://visible
+                    CRunner.ThrowError("Use Hide / Show with forms instead of visible.",place.LineI);
+                    break;
+                case "dispose"://dispose
+                    CRunner.ThrowError("Forms do not support Dispose method.",place.LineI);
+                    break;
+                case "close"://close
+                    if(control==CRunner.mainForm||CRunner.alFormsDisplayOrder.Contains(control)){
+                        control.Close();
+                    }
+                    return new MethodReturn(place);
+                case "width":
+                    return new MethodReturn(place,CRunner.screenX.ToString(Dbasic.CRunner.cul),0);
+                case "height":
+                    return new MethodReturn(place,CRunner.screenY.ToString(Dbasic.CRunner.cul),0);
+                case "cancelclose"://cancelclose
+                    control.cancelClose=true;
+                    return new MethodReturn(place);
+                case "loadpicture"://loadpicture
+                    v1=CRunner.GetWord(place.LineI,place.WordI);
+                    if(v1.Value!="("){CRunner.ThrowError("Missing \"(\"",place.LineI);}
+                    rr=CRunner.RunCode(place,true,true,ref locals);
+                    place=rr.place;
+                    if(rr.vString.Length==0){
+                        control.graphics.FillRectangle(new SolidBrush(control.BackColor),0,0,control.Width,control.Height);
+                    }else{
+                        LoadPicture(control,rr.vString);
+                    }
+                    control.Refresh();
+                    place.WordI+=1;
+                    return new MethodReturn(place);
+                case "forelayer"://forelayer
+                    if(assign){
+                        rr=CRunner.RunCode(place,true,true,ref locals);
+                        place=rr.place;
+                        control.foreLayer=bool.Parse(rr.vString);
+                        if(control.foreLayer&&control.foreBitmap==null){
+                            control.foreBitmap=new Bitmap(control.ClientSize.Width,control.ClientSize.Height);
+                            control.foreGraphics=Graphics.FromImage(control.foreBitmap);
+                            control.foreGraphics.FillRectangle(CRunner.foreBrush,control.destRect);
+                            control.imageAttr.SetColorKey(CRunner.TransColor,CRunner.TransColor);
+                        }
+                        return new MethodReturn(place);
+                    }
+                    return new MethodReturn(place,control.foreLayer.ToString(Dbasic.CRunner.cul).ToLower());
+                case "line"://line
+                    return new MethodReturn(Line(control,control.graphics,place,ref locals));
+                case "polygon"://polygon
+                    return new MethodReturn(Polygon(control,control.graphics,place,ref locals));
+                case "circle"://circle
+                    return new MethodReturn(Circle(control,control.graphics,place,ref locals));
+                case "drawstring"://drawstring
+                    return new MethodReturn(DrawString(control,control.graphics,place,ref locals));
+                case "drawimage"://drawimage
+                    return new MethodReturn(DrawImage(control,control.graphics,place,ref locals));
+                case "getpixel"://getpixel
+                    return GetPixel(control.bitmap,place,ref locals);
+                case "fcircle"://fcircle
+                    if(!(control.foreLayer)){CRunner.ThrowError("ForeLayer property must be true.",place.LineI);}
+                    return new MethodReturn(Circle(control,control.foreGraphics,place,ref locals));
+                case "fdrawstring"://fdrawstring
+                    if(!(control.foreLayer)){CRunner.ThrowError("ForeLayer property must be true.",place.LineI);}
+                    return new MethodReturn(DrawString(control,control.foreGraphics,place,ref locals));
+                case "fdrawimage"://fdrawimage
+                    if(!(control.foreLayer)){CRunner.ThrowError("ForeLayer property must be true.",place.LineI);}
+                    return new MethodReturn(DrawImage(control,control.foreGraphics,place,ref locals));
+                case "fline"://fline
+                    if(!(control.foreLayer)){CRunner.ThrowError("ForeLayer property must be true.",place.LineI);}
+                    return new MethodReturn(Line(control,control.foreGraphics,place,ref locals));
+                case "fpolygon"://fpolygon
+                    if(!(control.foreLayer)){CRunner.ThrowError("ForeLayer property must be true.",place.LineI);}
+                    return new MethodReturn(Polygon(control,control.foreGraphics,place,ref locals));
+                case "ferase"://ferase
+                    if(!(control.foreLayer)){CRunner.ThrowError("ForeLayer property must be true.",place.LineI);}
+                    return new MethodReturn(Erase(control,place,ref locals));
+                case "fgetpixel"://fgetpixel
+                    if(!(control.foreLayer)){CRunner.ThrowError("ForeLayer property must be true.",place.LineI);}
+                    return GetPixel(control.foreBitmap,place,ref locals);
+            }
+            if(CRunner.htSharedProperties.Contains(v)){return CRunner.SharedProperties(control,v,ref place,assign,ref locals);}
+            return new MethodReturn(place);
+        }
+        public MethodReturn GetPixel(Bitmap bmp,Place place,ref Locals locals){
+            RunReturn rr;
+            int x,y;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y=(int)rr.vDouble;
+            place.WordI+=1;
+            return new MethodReturn(place,bmp.GetPixel(x,y).ToArgb().ToString(Dbasic.CRunner.cul));
+        }
+        Place Line(CEnhancedForm form,
+                   Graphics g,
+                   Place place,ref Locals locals){
+            RunReturn rr;
+            int x1,y1,x2,y2;
+            Color c;
+            Rectangle ar;
+            Word v1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x1=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y1=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x2=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y2=(int)rr.vDouble;
+            place.WordI+=1;
+            c=CRunner.GetColor(ref place,ref locals);
+            ar=new Rectangle(Math.Min(x1,x2),Math.Min(y1,y2),
+                             Math.Abs(x2-x1),Math.Abs(y2-y1));
+            if(CRunner.nextWord(false,ref place).Value==","){
+                place.WordI+=1;
+                v1=CRunner.nextWord(true,ref place);
+                switch(v1.Value.ToLower()){
+                    case "b":
+                        g.DrawRectangle(
+                            new Pen(c),
+                            ar
+                        );
+                        break;
+                    case "bf":
+                        g.FillRectangle(
+                            new SolidBrush(c),
+                            ar
+                        );
+                        break;
+                }
+            }else{
+                g.DrawLine(new Pen(c),x1,y1,x2,y2);
+            }
+            ar.Height+=1;
+            ar.Width +=1;
+            form.Invalidate(ar);
+            place.WordI+=1;
+            return place;
+        }
+        Place Polygon(CEnhancedForm form,
+                   Graphics g,
+                   Place place,ref Locals locals){
+            int x1,y1,x2,y2,v1i2;
+            string v2_="";
+            string v1_;
+            int v1i1,v2i1=0,v1i,v2i,len;
+            bool isArray;
+            bool isArray2=false;
+            bool filled=false;
+            RunReturn rr;
+            Color c;
+            Rectangle ar;
+            object obj;
+            Word v;
+            System.Drawing.Point[] pts;
+            string[,] array2Str;
+            string[]    arrayStr;
+            System.Collections.ArrayList arrayOf;
+            v=CRunner.nextWord(true,ref place);
+            v1_=v.Value;
+            v=CRunner.nextWord(true,ref place);
+            if(v.Value=="("){place.WordI+=2;}//assign array to
+            obj=CRunner.globals.Arrays[v1_];
+            if(obj==null){
+                isArray=false;
+            }else{
+                isArray=true;
+                if(obj is string[,]){isArray2=true;}
+            }
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            v1i1=(int)rr.vDouble;
+            if(!(isArray2)){
+                place.WordI+=1;
+                v=CRunner.nextWord(true,ref place);
+                v2_=v.Value;
+                v=CRunner.nextWord(true,ref place);
+                if(v.Value=="("){place.WordI+=2;}//assign array to
+                rr=CRunner.RunCode(place,false,true,ref locals);
+                place=rr.place;
+                v2i1=(int)rr.vDouble;
+            }
+                place.WordI+=1;
+                rr=CRunner.RunCode(place,false,true,ref locals);
+                place=rr.place;
+                len=(int)rr.vDouble;
+                place.WordI+=1;
+                c=CRunner.GetColor(ref place,ref locals);
+                pts=new System.Drawing.Point[len];
+                if(isArray2){
+                    array2Str=(string[,])obj;
+                    x1=x2=pts[0].X=(int)double.Parse(array2Str[v1i1,0],Dbasic.CRunner.cul);
+                    y1=y2=pts[0].Y=(int)double.Parse(array2Str[v1i1,1],Dbasic.CRunner.cul);
+                    for(v1i2=1;v1i2<len;v1i2++){
+                        x1=Math.Min(x1,pts[v1i2].X=
+                                 (int)double.Parse(array2Str[v1i1+v1i2,0],Dbasic.CRunner.cul));
+                        x2=Math.Max(x2,pts[v1i2].X);
+                        y1=Math.Min(y1,pts[v1i2].Y=
+                                 (int)double.Parse(array2Str[v1i1+v1i2,1],Dbasic.CRunner.cul));
+                        y2=Math.Max(y2,pts[v1i2].Y);
+                    }
+                }else{
+                    if(!isArray){
+                        arrayOf=(System.Collections.ArrayList)((WrapControl)CRunner.htControls[v1_]).control;
+                        x1=x2=pts[0].X=(int)double.Parse((string)arrayOf[v1i1],Dbasic.CRunner.cul);
+                        for(v1i=1;v1i<len;v1i++){
+                            x1=Math.Min(x1,pts[v1i].X=
+                                       (int)double.Parse((string)arrayOf[v1i1+v1i],Dbasic.CRunner.cul));
+                            x2=Math.Max(x2,pts[v1i].X);
+                        }
+                    }else{
+                        arrayStr=(string[])obj;
+                        x1=x2=pts[0].X=(int)double.Parse(arrayStr[v1i1],Dbasic.CRunner.cul);
+                        for(v1i=1;v1i<len;v1i++){
+                            x1=Math.Min(x1,pts[v1i].X=
+                                       (int)double.Parse(arrayStr[v1i1+v1i],Dbasic.CRunner.cul));
+                            x2=Math.Max(x2,pts[v1i].X);
+                        }
+                    }
+                    if(!(isArray)){
+                        arrayOf=(System.Collections.ArrayList)((WrapControl)CRunner.htControls[v2_]).control;
+                        y1=y2=pts[0].Y=(int)double.Parse((string)arrayOf[v2i1],Dbasic.CRunner.cul);
+                        for(v2i=1;v2i<len;v2i++){
+                            y1=Math.Min(y1,pts[v2i].Y=
+                                       (int)double.Parse((string)arrayOf[v2i1+v2i],Dbasic.CRunner.cul));
+                            y2=Math.Max(y2,pts[v2i].Y);
+                        }
+                    }else{
+                        arrayStr=(string[])CRunner.globals.Arrays[v2_];
+                        y1=y2=pts[0].Y=(int)double.Parse(arrayStr[v2i1],Dbasic.CRunner.cul);
+                        for(v2i=1;v2i<len;v2i++){
+                            y1=Math.Min(y1,pts[v2i].Y=
+                                       (int)double.Parse(arrayStr[v2i1+v2i],Dbasic.CRunner.cul));
+                            y2=Math.Max(y2,pts[v2i].Y);
+                        }
+                    }
+                }
+                ar=new Rectangle(x1,
+                                 y1,
+                                 x2-x1+1,
+                                 y2-y1+1);
+                v=CRunner.nextWord(true,ref place);
+                if(v.Value==","){
+                    v=CRunner.nextWord(true,ref place);
+                    if(v.Value.ToLower()=="f"){
+                        SolidBrush brush=new SolidBrush(c);
+                        g.FillPolygon(brush,pts);
+                        brush.Dispose();
+                        place.WordI+=1;
+                        filled=true;
+                    }
+                }
+                if(!filled){
+                    Pen pen=new Pen(c);
+                    g.DrawPolygon(pen,pts);
+                    pen.Dispose();
+                }
+                form.Invalidate(ar);
+                return place;
+        }
+        Place Erase(CEnhancedForm form,
+                    Place place,ref Locals locals){
+            int x1,x2,y1,y2;
+            RunReturn rr;
+            Rectangle ar;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x1=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y1=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x2=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y2=(int)rr.vDouble;
+            ar=new Rectangle(Math.Min(x1,x2),Math.Min(y1,y2),
+                             Math.Abs(x2-x1)+1,Math.Abs(y2-y1)+1);
+            form.foreGraphics.FillRectangle(CRunner.foreBrush,ar);
+            ar.Height+=1;
+            ar.Width +=1;
+            form.Invalidate(ar);
+            place.WordI+=1;
+            return place;
+        }
+        Place Circle(CEnhancedForm form,
+                    Graphics g,
+                   Place place,ref Locals locals){
+            RunReturn rr;
+            int x,y,r;
+            Rectangle ar;
+            Color c;
+            Word v;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            r=(int)rr.vDouble;
+            place.WordI+=1;
+            c=CRunner.GetColor(ref place,ref locals);
+            ar=new Rectangle(x-r,y-r,2*r,2*r);
+            if(CRunner.nextWord(true,ref place).Value==","){
+                v=CRunner.nextWord(true,ref place);
+                if(v.Value.ToLower()=="f"){
+                    g.FillEllipse(
+                        new SolidBrush(c),
+                        x-r,y-r,2*r,2*r
+                    );
+                }
+                place.WordI+=1;
+            }else{
+                g.DrawEllipse(
+                    new Pen(c),
+                    x-r,y-r,2*r,2*r
+                );
+            }
+            ar.Height+=1;
+            ar.Width +=1;
+            form.Invalidate(ar);
+            return place;
+        }
+        Place DrawString(CEnhancedForm form,
+                    Graphics g,
+                   Place place,ref Locals locals){
+            RunReturn rr;
+            int x1,y1,x2,y2;
+            double size;
+            string str;
+            Rectangle ar;
+            Color c;
+            rr=CRunner.RunCode(place,true,true,ref locals);
+            place=rr.place;
+            str=rr.vString;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            size=rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x1=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y1=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            x2=(int)rr.vDouble;
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,false,true,ref locals);
+            place=rr.place;
+            y2=(int)rr.vDouble;
+            place.WordI+=1;
+            c=CRunner.GetColor(ref place,ref locals);
+            ar=new Rectangle(Math.Min(x1,x2),Math.Min(y1,y2),
+                             Math.Abs(x2-x1),Math.Abs(y2-y1));
+            g.DrawString(str,
+                        new Font(form.Font.Name,(float)size,form.Font.Style),
+                        new SolidBrush(c),
+                        (RectangleF)ar
+                        );
+            ar.Height+=1;
+            ar.Width +=1;
+            form.Invalidate(ar);
+            place.WordI+=1;
+            return place;
+        }
+        Place DrawImage(CEnhancedForm form,
+                        Graphics g,
+        				Place place,ref Locals locals){
+             RunReturn rr;
+             int x1,y1,x2,y2;
+             string str;
+             Rectangle ar;
+             Bitmap bmp;
+             rr=CRunner.RunCode(place,true,true,ref locals);
+             place=rr.place;
+             str=rr.vString;
+             place.WordI+=1;
+             rr=CRunner.RunCode(place,false,true,ref locals);
+             place=rr.place;
+             x1=(int)rr.vDouble;
+             place.WordI+=1;
+             rr=CRunner.RunCode(place,false,true,ref locals);
+             place=rr.place;
+             y1=(int)rr.vDouble;
+             bmp=CRunner.BitmapFromString(str);
+             if(CRunner.nextWord(true,ref place).Value==","){
+                 rr=CRunner.RunCode(place,false,true,ref locals);
+                 place=rr.place;
+                 x2=(int)rr.vDouble;
+                 place.WordI+=1;
+                 rr=CRunner.RunCode(place,false,true,ref locals);
+                 place=rr.place;
+                 y2=(int)rr.vDouble;
+                 ar=new Rectangle(Math.Min(x1,x2),Math.Min(y1,y2),
+                             Math.Abs(x2-x1),Math.Abs(y2-y1));
+                 g.DrawImage( bmp,
+                             ar,
+                             new Rectangle(0,0,bmp.Width,bmp.Height),
+                             GraphicsUnit.Pixel);
+                place.WordI+=1;
+             }else{
+                 ar=new Rectangle(x1,y1,bmp.Width,bmp.Height);
+                 g.DrawImage( bmp,
+                             x1,y1,
+                             new Rectangle(0,0,bmp.Width,bmp.Height),
+                             GraphicsUnit.Pixel);
+             }
+             ar.Height+=1;
+             ar.Width +=1;
+             form.Invalidate(ar);
+             return place;
+         }
+        public MethodReturn addForm(Place place,ref Locals locals){
+            place.WordI+=1;//skip (
+            RunReturn rr;
+            string controlName,label;
+            Color c;
+            CEnhancedForm add;
+            rr=CRunner.RunCode(place,true,true,ref locals);
+            place=rr.place;
+            controlName=rr.vString.ToLower();
+            place.WordI+=1;
+            rr=CRunner.RunCode(place,true,true,ref locals);
+            place=rr.place;
+            label=rr.vString;
+            c=Color.FromArgb(-1);
+            place.WordI+=1;
+            add=new CEnhancedForm();
+            add.Visible=false;
+            CRunner.htControls.Add(controlName,new WrapControl(add,this));
+            add.name=controlName;
+            add.Text=label;
+            add.BackColor=c;
+            add.graphics.FillRectangle(new SolidBrush(add.BackColor),0,0,add.Width,add.Height);
+            add.Refresh();
+            AddEvents(add);
+            return new MethodReturn(place);
+        }
+        void MouseDown(object sender, System.Windows.Forms.MouseEventArgs e) {
+            Hashtable ht;
+            Place p;
+            CEnhancedForm form;
+            form=(CEnhancedForm)sender;
+            p=(Place)CRunner.htSubs[form.name+"_mousedown"];
+            ht=new Hashtable();
+            ht.Add("sender",form.name);
+            ht.Add(((Word)((Line)CRunner.lines[p.LineI]).words[2]).Value,e.X.ToString(Dbasic.CRunner.cul));
+            ht.Add(((Word)((Line)CRunner.lines[p.LineI]).words[3]).Value,e.Y.ToString(Dbasic.CRunner.cul));
+            CRunner.StartSub(p,ht);
+        }
+        void MouseMove(object sender, System.Windows.Forms.MouseEventArgs e) {
+            Hashtable ht;
+            Place p;
+            CEnhancedForm form;
+            form=(CEnhancedForm)sender;
+            p=(Place)CRunner.htSubs[form.name+"_mousemove"];
+            ht=new Hashtable();
+            ht.Add("sender",form.name);
+            ht.Add(((Word)((Line)CRunner.lines[p.LineI]).words[2]).Value,e.X.ToString(Dbasic.CRunner.cul));
+            ht.Add(((Word)((Line)CRunner.lines[p.LineI]).words[3]).Value,e.Y.ToString(Dbasic.CRunner.cul));
+            CRunner.StartSub(p,ht);
+        }
+        void MouseUp(object sender, System.Windows.Forms.MouseEventArgs e){
+            Hashtable ht;
+            Place p;
+            CEnhancedForm form;
+            form=(CEnhancedForm)sender;
+            p=(Place)CRunner.htSubs[form.name+"_mouseup"];
+            ht=new Hashtable();
+            ht.Add("sender",form.name);
+            ht.Add(((Word)((Line)CRunner.lines[p.LineI]).words[2]).Value,e.X.ToString(Dbasic.CRunner.cul));
+            ht.Add(((Word)((Line)CRunner.lines[p.LineI]).words[3]).Value,e.Y.ToString(Dbasic.CRunner.cul));
+            CRunner.StartSub(p,ht);
+        }
+        void Show(CEnhancedForm form) {
+            Hashtable ht;
+            Place p;
+            p=(Place)CRunner.htSubs[form.name+"_show"];
+            ht=new Hashtable();
+            ht.Add("sender",form.name);
+            CRunner.StartSub(p,ht);
+        }
+        void Close(CEnhancedForm form) {
+            Hashtable ht;
+            Place p;
+            form.cancelClose=false;
+            p=(Place)CRunner.htSubs[form.name+"_close"];
+            ht=new Hashtable();
+            ht.Add("sender",form.name);
+            CRunner.StartSub(p,ht);
+        }
+        void KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {
+            Hashtable ht;
+            Place p;
+            CEnhancedForm form;
+            form=(CEnhancedForm)sender;
+            p=(Place)CRunner.htSubs[form.name+"_keypress"];
+            ht=new Hashtable();
+            ht.Add("sender",form.name);
+            ht.Add(((Word)((Line)CRunner.lines[p.LineI]).words[2]).Value,
+                   ((int)e.KeyCode).ToString(Dbasic.CRunner.cul));
+            CRunner.StartSub(p,ht);
+        }
+        void AddEvents(CEnhancedForm form){
+            if(CRunner.htSubs.Contains(form.name+"_mousedown")){
+                form.MouseDown += MouseDown;
+            }
+            if(CRunner.htSubs.Contains(form.name+"_mousemove")){
+                form.MouseMove += MouseMove;
+            }
+            if(CRunner.htSubs.Contains(form.name+"_mouseup")){
+                form.MouseUp += MouseUp;
+            }
+            if(CRunner.htSubs.Contains(form.name+"_keypress")){
+                form.KeyDown += KeyDown;
+            }
+        }
+        public override void AddRunTimeEvent(object sender, string eventName){
+            CEnhancedForm form;
+            form=(CEnhancedForm)sender;
+            switch (eventName) {
+                case "mousedown":
+                    form.MouseDown += new System.Windows.Forms.MouseEventHandler(MouseDown);
+                    break;
+                case "mousemove":
+                    form.MouseMove += new System.Windows.Forms.MouseEventHandler(MouseMove);
+                    break;
+                case "mouseup":
+                    form.MouseUp += new System.Windows.Forms.MouseEventHandler(MouseUp);
+                    break;
+                case "keypress":
+                    form.KeyDown += new System.Windows.Forms.KeyEventHandler(KeyDown);
+                    break;
+            }
+        }
+        public void ShortAdd(string s) {
+            CEnhancedForm add=new CEnhancedForm();
+            string name,label,picture;
+            Color c;
+            CBuildDesigner.FormGetProperties(s,out name,out label,out picture,out c);
+            add.name=name.ToLower();
+            add.Text=label;
+            add.BackColor=c;
+            add.Visible=false;
+            CRunner.htControls.Add(add.name,new WrapControl(add,this));
+            add.graphics.FillRectangle(new SolidBrush(add.BackColor),0,0,add.Width,add.Height);
+            if(picture.Length>0){
+                LoadPicture(add,picture);
+            }
+            add.Refresh();
+            AddEvents(add);
+        }
+        public void HideForm(object sender, System.ComponentModel.CancelEventArgs e) {
+            if(sender==CRunner.mainForm){
+                if(!(CRunner.blnQuitFlag)){
+                    if(CRunner.htSubs.Contains(CRunner.mainForm.name+"_close")){
+                        Close(CRunner.mainForm);
+                    }
+                    if(!(CRunner.blnQuitFlag)&&CRunner.mainForm.cancelClose){
+                        e.Cancel=true;
+                        return;
+                    }
+                }
+                if(CRunner.mainForm!=null){
+                    CRunner.CloseProgram();
+                }
+            }
+            //this sub passes to here on quit
+            if(CRunner.blnQuitFlag){return;}
+            CEnhancedForm form=(CEnhancedForm)sender;
+            if(CRunner.htSubs.Contains(form.name+"_close")){Close(form);}
+            if(form.cancelClose){
+                e.Cancel=true;
+                return;
+            }
+            e.Cancel = true;
+            form.Hide();
+            CRunner.alFormsDisplayOrder.Remove(form);
+            ((Form)CRunner.alFormsDisplayOrder[CRunner.alFormsDisplayOrder.Count-1]).Show();
+            return;
+        }
+        void LoadPicture(CEnhancedForm frm, string file) {
+            try {
+                Bitmap bmp=new Bitmap(System.IO.Path.Combine(Dbasic.CRunner.b4pDir,file));
+                Rectangle ar = new Rectangle(0,0,bmp.Width,bmp.Height);
+                frm.graphics.DrawImage(bmp,frm.destRect,ar,GraphicsUnit.Pixel);
+                bmp.Dispose();
+            } catch {}
+        }
+        void LoadPicture(CEnhancedForm frm, Bitmap bitmap) {
+            Rectangle ar = new Rectangle(0,0,bitmap.Width,bitmap.Height);
+            frm.graphics.DrawImage(bitmap,frm.destRect,ar,GraphicsUnit.Pixel);
+        }
+    }
+}

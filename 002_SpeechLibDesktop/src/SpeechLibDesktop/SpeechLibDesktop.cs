@@ -1,0 +1,232 @@
+using System;
+using System.Runtime.CompilerServices;
+using SpeechLib;
+
+
+namespace SpeechLibDesktop{
+
+  public class SpeechLibDesktop:IDisposable
+  {
+    object[] eventObject;
+    private SpVoice vox;
+    private int iSpeechRate;
+    private int iVoice;
+    private int iVoices;
+    private int iVolume;
+
+    private EventHandler startedSpeakingHandler;
+    private EventHandler endedSpeakingHandler;
+    private EventHandler endedSentenceHandler;
+    private EventHandler endedWordHandler;
+
+    public int SpeechRate
+    {
+      get
+      {
+        return iSpeechRate;
+      }
+
+	  set
+	  {
+        iSpeechRate = value;
+      }
+    }
+
+    public int Voice
+    {
+      get
+      {
+        return iVoice;
+      }
+
+	  set
+	  {
+        iVoice = value;
+      }
+    }
+
+    public int Voices
+    {
+      get
+      {
+        return iVoices;
+      }
+    }
+
+    
+    public int Volume
+    {
+      get
+      {
+        return iVolume;
+      }
+	  set
+	  {
+        iVolume = value;
+      }	  
+    }
+    
+    public double DLLVersion
+    {
+      get
+      {
+	    return 1.1;
+	  }
+    }      
+	  
+	
+	
+	//events and methods
+    public event EventHandler StartedSpeaking
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        startedSpeakingHandler += value;
+      }
+
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        startedSpeakingHandler -= value;
+      }
+    }
+
+    public event EventHandler EndedSpeaking
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        endedSpeakingHandler += value;
+      }
+
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        endedSpeakingHandler -= value;
+      }
+    }  
+    
+
+    public event EventHandler EndedSentence
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        endedSentenceHandler += value;
+      }
+
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        endedSentenceHandler -= value;
+      }
+    }  
+      
+      	  
+    public event EventHandler EndedWord
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        endedWordHandler += value;
+      }
+
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        endedWordHandler -= value;
+      }
+    }    
+    
+    
+    
+    
+
+    // event StartedSpeaking
+    private void StartedEvent(int i, object o)
+    {
+      if(startedSpeakingHandler != null)
+	  {
+	    eventObject[1] = "StartedSpeaking";
+	    
+	    startedSpeakingHandler(eventObject, null);
+	  }
+    }
+	  
+	  
+    // event EndedSpeaking    
+    private void EndedEvent(int i, object o)
+    {
+      if(endedSpeakingHandler != null)
+	  {
+	    eventObject[1] = "EndedSpeaking";
+	    
+	    endedSpeakingHandler(eventObject, null);
+	  }
+    }	  	  
+	  
+	  
+    // event EndedSentence    
+    private void SentenceEvent(int i, object o, int j, int k)
+    {
+      if(endedSentenceHandler != null)
+	  {
+	    eventObject[1] = "EndedSentence";	    
+	    endedSentenceHandler(eventObject, null);
+	  }
+    }	  	  	  
+	  
+	  
+    // event EndedWord    
+    private void WordEvent(int i, object o, int j, int k)
+    {
+      if(endedWordHandler != null)
+	  {
+	    eventObject[1] = "EndedWord";	    
+	    endedWordHandler(eventObject, null);
+	  }
+    }	  	  	  
+
+	  
+    //method SayAsync	  
+    public void SayAsync( string Txt )
+    {
+      try
+	  {	     
+        vox.Volume = iVolume; 
+        vox.Rate = iSpeechRate;
+	    vox.Voice = vox.GetVoices("","").Item(iVoice);		
+        vox.Speak(Txt,SpeechVoiceSpeakFlags.SVSFlagsAsync); //spoken async
+      }
+	   
+      catch
+	  {		
+		//got errors -> do nothing
+      }
+    }
+	  
+
+    //method SaySync
+    public void SaySync( string Txt )
+    {
+      try
+	  {
+        vox.Volume = iVolume; 
+        vox.Rate = iSpeechRate;	  
+        vox.Voice = vox.GetVoices("","").Item(iVoice);		
+        vox.Speak(Txt,SpeechVoiceSpeakFlags.SVSFDefault); //wait for text spoken
+      }
+	   
+      catch
+	  {		
+		//got errors -> do nothing
+      }
+    }
+
+    public void Dispose()
+    {
+		vox = null;
+	}   
+  }
+}
