@@ -40,6 +40,12 @@ namespace Dbasic
             this.vString = vString;
         }
 
+        public MethodReturn(Place place, string vString)
+        {
+            this.place = place;
+            this.vString = vString;
+        }
+
         public MethodReturn(Place place)
         {
             this.place = place;

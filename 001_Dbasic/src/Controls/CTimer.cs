@@ -79,7 +79,7 @@ namespace Dbasic.Controls
                      
           tmr = new CEnhancedTimer();
 
-          CRunner.htControls.Add(n, new WrapControl((Control)tmr, this));
+          CRunner.htControls.Add(n, new WrapControl(tmr, this));
           tmr.name = n;
           tmr.Enabled = false;
           AddEvents(tmr);
@@ -135,7 +135,7 @@ namespace Dbasic.Controls
           tmr.Enabled = false;
           tmr.Interval = int.Parse(interval, CRunner.cul);
           
-          CRunner.htControls.Add(tmr.name, new WrapControl((Control)tmr, this));
+          CRunner.htControls.Add(tmr.name, new WrapControl(tmr, this));
 
           AddEvents(tmr);
 

@@ -186,7 +186,7 @@ namespace Dbasic.Controls
           txt.ForeColor = foreColor;
           txt.Visible = true;
           
-          Control ctrl =  ((WrapControl)CRunner.htControls[me]).control;
+          Control ctrl =  (Control)((WrapControl)CRunner.htControls[me]).control;
                      
           ctrl.Controls.Add(txt);
 
@@ -302,7 +302,7 @@ namespace Dbasic.Controls
           
           CRunner.htControls.Add(txt.name, new WrapControl((Control)txt, this));
 
-          Control ctrl =  ((WrapControl)CRunner.htControls[parentName]).control;
+          Control ctrl =  (Control)((WrapControl)CRunner.htControls[parentName]).control;
           ctrl.Controls.Add((Control)txt);
 
           AddEvents(txt);

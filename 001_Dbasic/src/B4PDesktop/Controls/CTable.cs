@@ -7,7 +7,7 @@ using System.Xml;
 using System.Windows.Forms;
 using System.Drawing;
 using Dbasic.EnhancedControls;
-using Dbasic.B4P4P;
+using Dbasic.Other;
 namespace Dbasic.Controls
 {
 	public class CTable : CControls

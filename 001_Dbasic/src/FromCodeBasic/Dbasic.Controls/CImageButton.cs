@@ -167,6 +167,7 @@ namespace Dbasic.Controls
             btn.Visible = visible;
             btn.imageMode = imageMode;
             btn.Transparent = transparent;
+            btn.CRunner = CRunner;
 
             if (picFile.Length > 0) btn.MyBitmap = CRunner.BitmapFromString(picFile);
 

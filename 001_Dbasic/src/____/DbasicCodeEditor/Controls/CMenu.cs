@@ -119,5 +119,37 @@ namespace Dbasic.Controls
 			this.CRunner.StartSub(place, args);	
 		}
 
+		#region short add
+		public void ShortAdd(string s)
+		{
+			CEnhancedMenu mnu = new CEnhancedMenu();
+			string parent;
+			string name;
+			string text;
+			bool enabled;
+			bool isChecked;
+			CBuildDesigner.MenuGetProperties(s, out parent, out name, out text, out enabled, out isChecked);
+
+			mnu.name = name.ToLower();
+			mnu.Text = text;
+			mnu.Enabled = enabled;
+			mnu.Checked = isChecked;
+
+			this.CRunner.htControls.Add(mnu.name, new WrapControl(mnu, this));
+			object parentControl = ((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
+			if (parentControl is Form)
+			{
+				Form form = (Form)parentControl;
+				if (form.Menu == null)
+					form.Menu = new MainMenu();
+				form.Menu.MenuItems.Add(mnu);
+			}
+			else
+				((MenuItem)parentControl).MenuItems.Add(mnu);
+
+			this.AddEvents(mnu);
+		}
+		#endregion
+
 	}
 }

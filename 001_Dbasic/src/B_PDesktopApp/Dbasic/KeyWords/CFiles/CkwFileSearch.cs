@@ -4,7 +4,7 @@ using System.IO;
 
 using Dbasic;
 using Dbasic.Controls;
-using Dbasic.KeyWords.CControls;
+using Dbasic.Controls;
 using System.Windows.Forms;
 
 namespace Dbasic.KeyWords.CFiles

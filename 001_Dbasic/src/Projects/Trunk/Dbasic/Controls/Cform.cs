@@ -46,7 +46,7 @@ namespace Dbasic.Controls
                         CRunner.alFormsDisplayOrder.Remove(control);
                     }
                     CRunner.alFormsDisplayOrder.Add(control);
-                    CRunner.shownForm           =(Form)control;
+                    CRunner.shownForm           =control;
                     control.activeState         =true;
                     return new MethodReturn(place);
                 case "color":

@@ -1,0 +1,53 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+
+namespace Dbasic.EnhancedControls
+{
+    public class CEnhancedImageButton : Control, IEnhancedControl, IImage
+    {
+        public string name;
+        public string imageMode = "cNormalImage";
+        public bool Transparent;
+        public Bitmap MyBitmap;
+        public CRunner CRunner;
+
+        public string propName { get { return name; } }
+
+        public Bitmap ReturnImage { get { return MyBitmap; } }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            Graphics g = e.Graphics;
+            g.Clear(BackColor);
+            if (MyBitmap != null)
+            {
+                Rectangle dest;
+                switch (imageMode.ToLower())
+                {
+                    case "cstretchimage":
+                        dest = ClientRectangle;
+                        break;
+                    case "ccenterimage":
+                        dest = new Rectangle((Width - MyBitmap.Width) / 2, (Height - MyBitmap.Height) / 2, MyBitmap.Width, MyBitmap.Height);
+                        break;
+                    default:
+                        dest = new Rectangle(0, 0, MyBitmap.Width, MyBitmap.Height);
+                        break;
+                }
+                ImageAttributes attr = new ImageAttributes();
+                if (Transparent && CRunner != null)
+                    attr.SetColorKey(CRunner.TransColor, CRunner.TransColor);
+                g.DrawImage(MyBitmap, dest, 0, 0, MyBitmap.Width, MyBitmap.Height, GraphicsUnit.Pixel, attr);
+            }
+            if (Text.Length > 0)
+            {
+                StringFormat sf = new StringFormat();
+                sf.Alignment = StringAlignment.Center;
+                sf.LineAlignment = StringAlignment.Center;
+                g.DrawString(Text, Font, new SolidBrush(ForeColor), ClientRectangle, sf);
+            }
+        }
+    }
+}
