@@ -19,6 +19,23 @@ namespace SpeechLibDesktop{
     private EventHandler endedSentenceHandler;
     private EventHandler endedWordHandler;
 
+    public SpeechLibDesktop()
+    {
+      vox = new SpVoice();
+      iVolume = vox.Volume;
+      iSpeechRate = vox.Rate;
+      iVoice = 0;
+      iVoices = vox.GetVoices("","").Count;
+
+      eventObject = new object[2];
+      eventObject[0] = this;
+
+      vox.StartStream += new _ISpeechVoiceEvents_StartStreamEventHandler(StartedEvent);
+      vox.EndStream += new _ISpeechVoiceEvents_EndStreamEventHandler(EndedEvent);
+      vox.Sentence += new _ISpeechVoiceEvents_SentenceEventHandler(SentenceEvent);
+      vox.Word += new _ISpeechVoiceEvents_WordEventHandler(WordEvent);
+    }
+
     public int SpeechRate
     {
       get
