@@ -40,6 +40,7 @@ namespace Dbasic.Controls
 				{
 					place.WordI++;
 					fi.SetValue(o,OutputValue(fi.FieldType,ref place,out rr,ref locals));
+					place = rr.place;
 					
 					return new MethodReturn(place);
 				}
