@@ -98,5 +98,150 @@ object t1:Tally
                 Assert.False(p.cr.htControls.Contains("t2"));
             }
         }
+
+        static string RunSub(Program p, string sub)
+        {
+            return Program.Answer("Yes", () => p.cr.StartSub((Place)p.cr.htSubs[sub], new Hashtable()));
+        }
+
+        [Fact]
+        public void UnknownClassAndCallBeforeNewGiveTheirMessagesAndStopTheSub()
+        {
+            string listing = Form + @"
+library Tally.dll
+object t1:Tally
+> G:sub V:app_start
+> C:form1 G:. P:show
+> G:""end sub""
+# Sub NoClass: AddObject(""t2"", ""Tallies"") : after = ""reached""
+> G:sub V:noclass
+> K:addobject G:( T[imm]:t2 G:, T[imm]:Tallies G:)
+> V[asg,glob]:after G:= T[imm]:reached
+> G:""end sub""
+# Sub Count: n = t1.Add(4)
+> G:sub V:count
+> V[asg,glob]:n G:= C:t1 G:. P:add G:( N[imm]:4 G:)
+> G:""end sub""
+# Sub Create: t1.New1
+> G:sub V:create
+> C:t1 G:. P:new1
+> G:""end sub""
+";
+            using (Program p = WithTally())
+            {
+                p.Start(listing);
+                Assert.Contains("Class name does not exist.", RunSub(p, "noclass"));
+                Assert.Null(p.Global("after"));
+                Assert.False(p.cr.htControls.Contains("t2"));
+
+                Assert.Contains("Object must first be created using New method.", RunSub(p, "count"));
+                Assert.Null(p.Global("n"));
+
+                Assert.Null(RunSub(p, "create"));
+                Assert.Null(RunSub(p, "count"));
+                Assert.Equal("4", p.Global("n"));
+            }
+        }
+
+        // Runs the UI thread's messages until done() (events from other threads reach the program through
+        // Control.Invoke, which waits for this thread to pump).
+        static void PumpUntil(Func<bool> done)
+        {
+            Program.Ui(() =>
+            {
+                Stopwatch sw = Stopwatch.StartNew();
+                while (!done() && sw.ElapsedMilliseconds < 30000) { Application.DoEvents(); Thread.Sleep(10); }
+            });
+        }
+
+        static string[] Wavs(string dir)
+        {
+            return Directory.Exists(dir) ? Directory.GetFiles(dir, "speech_*.wav").OrderBy(f => f).ToArray() : new string[0];
+        }
+
+        // Peak sample of a 16-bit WAV file after its 44-byte header.
+        static int Peak(string wav)
+        {
+            byte[] b = File.ReadAllBytes(wav);
+            int peak = 0;
+            for (int i = 44; i + 1 < b.Length; i += 2)
+                peak = Math.Max(peak, Math.Abs((int)BitConverter.ToInt16(b, i)));
+            return peak;
+        }
+
+        const string Speech = @"
+library SpeechLibDesktop.dll
+object speech:SpeechLibDesktop
+design form s:form1 s:Speech s:"""" c:#FFFFFF
+# Sub App_Start
+> G:sub V:app_start
+#   Form1.Show : speech.New1 : log = """"
+> C:form1 G:. P:show
+> C:speech G:. P:new1
+> V[asg,glob]:log G:= T[imm]:""""
+#   voices = speech.Voices : version = speech.DLLVersion
+> V[asg,glob]:voices G:= C:speech G:. P:voices
+> V[asg,glob]:version G:= C:speech G:. P:dllversion
+#   speech.SaySync(""Hello world. How are you?"")
+> C[asg]:speech G:. P:saysync G:( T[imm]:""Hello world. How are you?"" G:)
+#   speech.Volume = 25 : speech.SaySync(""Hello world. How are you?"")
+> C[asg]:speech G:. P:volume G:= N[imm]:25
+> C[asg]:speech G:. P:saysync G:( T[imm]:""Hello world. How are you?"" G:)
+#   speech.Voice = voices : speech.SaySync(""Not spoken."")   (no such voice)
+> C[asg]:speech G:. P:voice G:= V[imm,glob]:voices
+> C[asg]:speech G:. P:saysync G:( T[imm]:""Not spoken."" G:)
+#   speech.Voice = 0 : speech.SpeechRate = 10 : speech.SayAsync(""Hello world. How are you?"")
+> C[asg]:speech G:. P:voice G:= N[imm]:0
+> C[asg]:speech G:. P:speechrate G:= N[imm]:10
+> C[asg]:speech G:. P:sayasync G:( T[imm]:""Hello world. How are you?"" G:)
+#   log = log & ""|""
+> V[asg,glob]:log G:= V[glob]:log O:& T:|
+> G:""end sub""
+# Sub speech_StartedSpeaking : log = log & ""S""   (EndedWord w, EndedSentence ., EndedSpeaking E)
+> G:sub V:speech_startedspeaking
+> V[asg,glob]:log G:= V[glob]:log O:& T:S
+> G:""end sub""
+> G:sub V:speech_endedword
+> V[asg,glob]:log G:= V[glob]:log O:& T:w
+> G:""end sub""
+> G:sub V:speech_endedsentence
+> V[asg,glob]:log G:= V[glob]:log O:& T:.
+> G:""end sub""
+> G:sub V:speech_endedspeaking
+> V[asg,glob]:log G:= V[glob]:log O:& T:E
+> G:""end sub""
+";
+
+        [Fact]
+        public void SpeechLibDesktopSpeaksWithItsSettingsAndRunsTheEventSubs()
+        {
+            using (Program p = new Program())
+            {
+                foreach (string dll in new[] { "SpeechLibDesktop.dll", "SpeechLib.dll" })
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), Path.Combine(p.dir, dll));
+                string wavDir = Path.Combine(p.dir, "wav");
+                Environment.SetEnvironmentVariable("SPEECHLIB_OUTPUT_DIR", wavDir);
+                try
+                {
+                    p.Start(Speech);
+                    PumpUntil(() => p.Global("log").EndsWith("|Sww.www.E") && Wavs(wavDir).Length == 3);
+                }
+                finally { Environment.SetEnvironmentVariable("SPEECHLIB_OUTPUT_DIR", null); }
+
+                Assert.Equal("Sww.www.ESww.www.E|Sww.www.E", p.Global("log"));
+                Process es = Process.Start(new ProcessStartInfo("espeak-ng", "--voices") { UseShellExecute = false, RedirectStandardOutput = true });
+                int espeakVoices = es.StandardOutput.ReadToEnd().Trim().Split('\n').Length - 1;
+                es.WaitForExit();
+                Assert.Equal(espeakVoices.ToString(), p.Global("voices"));
+                Assert.Equal("1.1", p.Global("version"));
+                string[] wavs = Wavs(wavDir);
+                Assert.Equal(3, wavs.Length);
+                long[] sizes = wavs.Select(f => new FileInfo(f).Length).ToArray();
+                // Volume 25 instead of 100: the same sound, a quarter as loud; SpeechRate 10: faster, so shorter
+                Assert.Equal(sizes[0], sizes[1]);
+                Assert.InRange(Peak(wavs[1]) * 100 / Peak(wavs[0]), 15, 35);
+                Assert.True(sizes[2] < sizes[1] * 2 / 3, sizes[2] + " vs " + sizes[1]);
+            }
+        }
     }
 }
