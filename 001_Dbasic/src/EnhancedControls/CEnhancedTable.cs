@@ -15,7 +15,7 @@ namespace Dbasic.EnhancedControls
         public Color propColor
         {
             get { return TableStyles[0].BackColor; }
-            set { TableStyles[0].BackColor = value; }
+            set { TableStyles[0].BackColor = value; BackColor = value; }
         }
 
         public CEnhancedTable(string name)
