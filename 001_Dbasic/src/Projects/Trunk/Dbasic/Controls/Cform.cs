@@ -97,7 +97,7 @@ namespace Dbasic.Controls
                     if(rr.vString.Length==0){
                         control.graphics.FillRectangle(new SolidBrush(control.BackColor),0,0,control.Width,control.Height);
                     }else{
-                        LoadPicture(control,rr.vString);
+                        LoadPicture(control,CRunner.BitmapFromString(rr.vString));
                     }
                     control.Refresh();
                     place.WordI+=1;
