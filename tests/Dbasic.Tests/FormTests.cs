@@ -59,7 +59,7 @@ screen 200 150
 #   form1.Show
 #   AddForm(""form3"", ""Third"")
 #   AddEvent(""form3"", MouseDown, ""anydown"")
-#   AddEvent(""form3"", Show, ""thirdshow"")
+#   AddEvent(""form3"", Show, ""thirdshow"") : AddEvent(""form3"", KeyPress, ""anykey"") : AddEvent(""form3"", Close, ""thirdclose"")
 #   w = form1.Width & ""x"" & form1.Height
 # End Sub
 > G:sub V:app_start
@@ -67,6 +67,8 @@ screen 200 150
 > K:addform O:( T[imm]:form3 G:, T[imm]:Third O:)
 > K:addevent O:( T[imm]:form3 G:, V:mousedown G:, T[imm]:anydown O:)
 > K:addevent O:( T[imm]:form3 G:, V:show G:, T[imm]:thirdshow O:)
+> K:addevent O:( T[imm]:form3 G:, V:keypress G:, T[imm]:anykey O:)
+> K:addevent O:( T[imm]:form3 G:, V:close G:, T[imm]:thirdclose O:)
 > V[asg,glob]:w G:= C:form1 G:. P:width O:& T:x O:& C:form1 G:. P:height
 > G:""end sub""
 # Sub form1_Show: log = log & ""S1""
@@ -114,8 +116,12 @@ screen 200 150
 > V[asg,glob]:log G:= V[glob]:log O:& T:d O:& K:sender O:& V:x
 > C:form3 G:. P:close
 > G:""end sub""
-# Sub form3_Close: log = log & ""C3""
-> G:sub V:form3_close
+# Sub anykey(key): log = log & ""k"" & key
+> G:sub V[kw=-1]:anykey V:key
+> V[asg,glob]:log G:= V[glob]:log O:& T:k O:& V:key
+> G:""end sub""
+# Sub thirdclose: log = log & ""C3""
+> G:sub V:thirdclose
 > V[asg,glob]:log G:= V[glob]:log O:& T:C3
 > G:""end sub""
 design form s:form1 s:One s:"""" c:#FFFFFF
@@ -151,9 +157,10 @@ design form s:form2 s:Two s:"""" c:#FFFFFF
                 Assert.False(Program.Ui(() => f2.Visible));
                 Assert.Same(f3, p.cr.shownForm);
 
-                // form3's AddEvent MouseDown sub closes it: its close sub runs and form2 shows again
+                // form3's AddEvent KeyPress sub runs, its MouseDown sub closes it: its Close sub runs and form2 shows again
+                p.Do(() => Raise(f3, "OnKeyDown", new KeyEventArgs(Keys.B)));
                 p.Do(() => Raise(f3, "OnMouseDown", At(7, 8)));
-                Assert.Equal("S1M5U6D12,34S2K65S3dform37C3", p.Global("log"));
+                Assert.Equal("S1M5U6D12,34S2K65S3k66dform37C3", p.Global("log"));
                 Assert.False(Program.Ui(() => f3.Visible));
                 Assert.True(Program.Ui(() => f2.Visible));
 
@@ -161,7 +168,7 @@ design form s:form2 s:Two s:"""" c:#FFFFFF
                 p.Do(() => f2.Close());
                 Assert.True(Program.Ui(() => f2.Visible));
                 p.Do(() => f1.Close());
-                Assert.Equal("S1M5U6D12,34S2K65S3dform37C3C2C1", p.Global("log"));
+                Assert.Equal("S1M5U6D12,34S2K65S3k66dform37C3C2C1", p.Global("log"));
                 Assert.False(p.cr.blnQuitFlag);
             }
         }
@@ -224,13 +231,11 @@ design form s:form2 s:Two s:green.bmp c:#FFFFFF
                 CEnhancedForm f1 = p.Control<CEnhancedForm>("form1");
                 Assert.Equal(Argb(Color.Blue), p.Global("c1"));
                 Assert.Equal(Color.Blue.ToArgb(), Program.Ui(() => f1.BackColor.ToArgb()));
-                Assert.Equal(Argb(Color.Blue), p.Global("p1"));
-                Assert.Equal(Argb(Color.Lime), p.Global("p2"));
-                Assert.Equal(Argb(Color.Red) + "/" + Argb(Color.Lime), p.Global("p3"));
-                Assert.Equal(Argb(Color.Lime), p.Global("p4"));
-                Assert.Equal(Argb(Color.Blue), p.Global("p5"));
-                Assert.Equal(Argb(Color.Red), p.Global("p6"));
-                Assert.Equal(Argb(Color.Lime), p.Global("p7"));
+                // the colour fills the form; the designer's picture; a file; another form's image; "" clears it
+                Assert.Equal(Argb(Color.Blue) + Argb(Color.Lime) + Argb(Color.Red) + "/" + Argb(Color.Lime),
+                    p.Global("p1") + p.Global("p2") + p.Global("p3"));
+                Assert.Equal(Argb(Color.Lime) + Argb(Color.Blue) + Argb(Color.Red) + Argb(Color.Lime),
+                    p.Global("p4") + p.Global("p5") + p.Global("p6") + p.Global("p7"));
             }
         }
 
@@ -239,15 +244,13 @@ design form s:form2 s:Two s:green.bmp c:#FFFFFF
             return string.Concat(Array.ConvertAll(cs, c => Argb(c) + "/"));
         }
 
-        // What the form's paint shows: its surface with the fore layer over it.
+        // What the shown form looks like: DrawToBitmap runs its paint, the surface with the fore layer over it.
         static Bitmap Painted(CEnhancedForm f)
         {
             return Program.Ui(() =>
             {
                 Bitmap shot = new Bitmap(f.ClientSize.Width, f.ClientSize.Height);
-                using (Graphics g = Graphics.FromImage(shot))
-                    typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(f, new object[] { new PaintEventArgs(g, new Rectangle(Point.Empty, shot.Size)) });
+                f.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
                 return shot;
             });
         }
