@@ -38,7 +38,12 @@ namespace Dbasic.EnhancedControls
                 }
                 ImageAttributes attr = new ImageAttributes();
                 if (Transparent && CRunner != null)
+                {
                     attr.SetColorKey(CRunner.TransColor, CRunner.TransColor);
+                    //libgdiplus draws the keyed pixels of a bitmap without alpha (a .bmp file) white: key a 32bpp ARGB copy
+                    if (MyBitmap.PixelFormat != PixelFormat.Format32bppArgb)
+                        MyBitmap = new Bitmap(MyBitmap);
+                }
                 g.DrawImage(MyBitmap, dest, 0, 0, MyBitmap.Width, MyBitmap.Height, GraphicsUnit.Pixel, attr);
             }
             if (Text.Length > 0)

@@ -125,6 +125,8 @@ namespace Dbasic.Controls
 
         public override void AddRunTimeEvent(object sender, string name)
         {
+            if (name == "click")
+                ((CEnhancedLabel)sender).Click += new EventHandler(Click);
         }
 
 
