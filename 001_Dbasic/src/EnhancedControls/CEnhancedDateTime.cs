@@ -22,7 +22,7 @@ namespace Dbasic.EnhancedControls
 
         private class Const
         {
-            public static Size      DropArrowSize;
+            public static Size      DropArrowSize = new Size(7, 4);
         }
 
         private Point[]             m_arrowPoints = new Point[3];

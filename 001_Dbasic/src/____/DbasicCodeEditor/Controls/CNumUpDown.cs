@@ -84,6 +84,8 @@ namespace Dbasic.Controls
 
 		public override void AddRunTimeEvent(object sender, string eventName)
 		{
+			if(eventName == "valuechanged")
+				((CEnhancedNumUpDown)sender).ValueChanged += new System.EventHandler(ValueChanged);
 		}
 		
 		private void ValueChanged(object sender, System.EventArgs e)
