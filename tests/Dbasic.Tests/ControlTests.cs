@@ -115,15 +115,15 @@ namespace Dbasic.Tests
 				"> V[asg,glob]:s G:= " + Get("button1.text textbox1.text label1.text checkbox1.checked radiobtn2.checked combo1.count num1.value num1.minimum num1.maximum num1.increment timer1.interval") + @"
 > G:""end sub""
 " + Sub("button1_click", "C[asg]:label1 G:. P:text G:= C:textbox1 G:. P:text") // label1.Text = textbox1.Text
-  + Sub("button1_keypress key", "V[asg,glob]:k G:= V:key")
-  + Sub("checkbox1_click", "V[asg,glob]:c G:= C:checkbox1 G:. P:checked")
-  + Sub("radiobtn1_click", "V[asg,glob]:r G:= K:sender O:& C:radiobtn1 G:. P:checked") // r = Sender & radiobtn1.Checked
-  + Sub("combo1_selectionchanged index value", "V[asg,glob]:v G:= V:index O:& V:value")
-  + Sub("num1_valuechanged", "V[asg,glob]:n G:= V[glob]:n O:& C:num1 G:. P:value")
-  + Sub("num2changed", "V[asg,glob]:n2 G:= K:sender O:& C:num2 G:. P:value")
-  + Sub("panel1_mousedown x y", "V[asg,glob]:m G:= V:x O:& T:, O:& V:y") // m = x & "," & y
-  + Sub("timer1_tick", "K:sender G:. P:enabled G:= T[imm]:false", "V[asg,glob]:t G:= K:sender") // Sender.Enabled = false: t = Sender
-  + Sub("show2_click", "C:form2 G:. P:show") + Design(@"
+			+ Sub("button1_keypress key", "V[asg,glob]:k G:= V:key")
+			+ Sub("checkbox1_click", "V[asg,glob]:c G:= C:checkbox1 G:. P:checked")
+			+ Sub("radiobtn1_click", "V[asg,glob]:r G:= K:sender O:& C:radiobtn1 G:. P:checked") // r = Sender & radiobtn1.Checked
+			+ Sub("combo1_selectionchanged index value", "V[asg,glob]:v G:= V:index O:& V:value")
+			+ Sub("num1_valuechanged", "V[asg,glob]:n G:= V[glob]:n O:& C:num1 G:. P:value")
+			+ Sub("num2changed", "V[asg,glob]:n2 G:= K:sender O:& C:num2 G:. P:value")
+			+ Sub("panel1_mousedown x y", "V[asg,glob]:m G:= V:x O:& T:, O:& V:y") // m = x & "," & y
+			+ Sub("timer1_tick", "K:sender G:. P:enabled G:= T[imm]:false", "V[asg,glob]:t G:= K:sender") // Sender.Enabled = false: t = Sender
+			+ Sub("show2_click", "C:form2 G:. P:show") + Design(@"
 form form2 Two ~ c:#FFFFFF
 button form1 button1 10 10 80 24 Go + f:9
 button form1 show2 10 200 80 24 Two + f:9
@@ -192,7 +192,7 @@ radiobtn panel1 radiobtn2 5 30 100 20 R2 + b:1 f:9");
 					n => Call("K:addevent", n + " P:click clicked"))) + "\n> G:\"end sub\"\n"
 				// Sub clicked: w = w & Sender & ",": Sender.Text = "hit"
 				+ Sub("clicked", "V[asg,glob]:w G:= V[glob]:w O:& K:sender O:& T:,", "K:sender G:. P:text G:= T[imm]:hit")
-				// Sub ticked: Sender.Enabled = false: t = Sender & tm1.Interval
+				// Sub ticked: n = n + 1: t = Sender & tm1.Interval: If n = 3 Then Sender.Enabled = false
 				+ Sub("ticked", "V[asg,glob]:n G:= V[glob]:n O:+ N:1", "V[asg,glob]:t G:= K:sender O:& C:tm1 G:. P:interval",
 					"K:if G[lvl=5]:if V[glob,imm]:n G[cond]:= N[imm]:3 G:then K:sender G:. P:enabled G:= T[imm]:false") + Design("");
 			using (Program p = Run(listing))
@@ -231,9 +231,9 @@ radiobtn panel1 radiobtn2 5 30 100 20 R2 + b:1 f:9");
 > C:t2 G:. P:focus
 > G:""end sub""
 " // Sub t2_KeyPress(key): k = k & key: If key = "x" Then t2.IgnoreKey
-  + Sub("t2_keypress key", "V[asg,glob]:k G:= V[glob]:k O:& V:key", "K:if G[lvl=5]:if V[imm]:key G[cond]:= T[imm]:x G:then C:t2 G:. P:ignorekey")
-  + Sub("t2_gotfocus", "V[asg,glob]:f G:= V[glob]:f O:& T:+")
-  + Sub("t2_lostfocus", "V[asg,glob]:f G:= V[glob]:f O:& T:-") + Design(@"
+			+ Sub("t2_keypress key", "V[asg,glob]:k G:= V[glob]:k O:& V:key", "K:if G[lvl=5]:if V[imm]:key G[cond]:= T[imm]:x G:then C:t2 G:. P:ignorekey")
+			+ Sub("t2_gotfocus", "V[asg,glob]:f G:= V[glob]:f O:& T:+")
+			+ Sub("t2_lostfocus", "V[asg,glob]:f G:= V[glob]:f O:& T:-") + Design(@"
 textbox form1 t1 10 10 100 60 ~ + b:0 f:9
 textbox form1 t2 10 80 100 22 ~ + b:1 f:9");
 			using (Program p = Run(listing))
@@ -304,7 +304,7 @@ button form1 bad 80 130 60 20 Bad + f:9");
 > C[asg]:img2 G:. P:loadpicture O:( T[imm]:pic.bmp O:)
 > G:""end sub""
 " // Sub ib_Click: img1.Mode = "cCenterImage": ib.Transparent = false: ib.Mode = "cStretchImage": img2.Image = img1.Image
-  + Sub("ib_click", "C[asg]:img1 G:. P:mode G:= T[imm]:cCenterImage", "C[asg]:ib G:. P:transparent G:= T[imm]:false",
+			+ Sub("ib_click", "C[asg]:img1 G:. P:mode G:= T[imm]:cCenterImage", "C[asg]:ib G:. P:transparent G:= T[imm]:false",
 		"C[asg]:ib G:. P:mode G:= T[imm]:cStretchImage", "C[asg]:img2 G:. P:image G:= C:img1 G:. P:image") + Design(@"
 image form1 img1 10 10 40 40 cStretchImage pic.bmp c:#FFFFFF b:1 b:1
 imagebutton form1 ib 60 10 40 40 ~ c:#00FF00 c:#000000 cCenterImage pic.bmp b:1 b:1 b:1 f:9");
@@ -343,9 +343,9 @@ imagebutton form1 ib 60 10 40 40 ~ c:#00FF00 c:#000000 cCenterImage pic.bmp b:1 
 > C[asg]:mone G:. P:checked G:= T[imm]:false
 > G:""end sub""
 " // Sub mopen_Click: c = c & Sender & ",": Sender.Checked = true (the same for mone); Sub mhelp_Click: mrecent.Checked = true
-  + Sub("mopen_click", "V[asg,glob]:c G:= V[glob]:c O:& K:sender O:& T:,", "K:sender G:. P:checked G:= T[imm]:true")
-  + Sub("mone_click", "V[asg,glob]:c G:= V[glob]:c O:& K:sender O:& T:,", "K:sender G:. P:checked G:= T[imm]:true")
-  + Sub("mhelp_click", "C[asg]:mrecent G:. P:checked G:= T[imm]:true") + Design(@"
+			+ Sub("mopen_click", "V[asg,glob]:c G:= V[glob]:c O:& K:sender O:& T:,", "K:sender G:. P:checked G:= T[imm]:true")
+			+ Sub("mone_click", "V[asg,glob]:c G:= V[glob]:c O:& K:sender O:& T:,", "K:sender G:. P:checked G:= T[imm]:true")
+			+ Sub("mhelp_click", "C[asg]:mrecent G:. P:checked G:= T[imm]:true") + Design(@"
 menu form1 mFile File b:1 b:0
 menu mfile mOpen Open b:1 b:0
 menu mfile mRecent Recent b:1 b:0
@@ -438,10 +438,10 @@ savedialog form1 sd 0 0 All|*.*");
 > V[asg,glob]:s G:= V[glob]:s O:& T:, O:& C:dt G:. P:text
 > G:""end sub""
 " // Sub dt_ValueChanged: e = e & "v" & dt.Text & "," (dt_DropDown: "d,", dt_CloseUp: "c,")
-  + Sub("dt_valuechanged", "V[asg,glob]:e G:= V[glob]:e O:& T:v O:& C:dt G:. P:text O:& T:,")
-  + Sub("dt_dropdown", "V[asg,glob]:e G:= V[glob]:e O:& T:d,")
-  + Sub("dt_closeup", "V[asg,glob]:e G:= V[glob]:e O:& T:c,")
-  + Design("datetime form1 dt 10 10 120 22 ~ c:#FFFFFF c:#000000 b:1 b:1 f:9");
+			+ Sub("dt_valuechanged", "V[asg,glob]:e G:= V[glob]:e O:& T:v O:& C:dt G:. P:text O:& T:,")
+			+ Sub("dt_dropdown", "V[asg,glob]:e G:= V[glob]:e O:& T:d,")
+			+ Sub("dt_closeup", "V[asg,glob]:e G:= V[glob]:e O:& T:c,")
+			+ Design("datetime form1 dt 10 10 120 22 ~ c:#FFFFFF c:#000000 b:1 b:1 f:9");
 			using (Program p = Run(listing))
 			{
 				Assert.Equal("01/01/2010,633979008000000000,01.01.2010", p.Global("s"));
