@@ -475,7 +475,7 @@ namespace Dbasic
 								int i = 1;
 								if(subsWord.KeyWord < 0)
 								{
-									for(int j = 0; j < -subsWord.KeyWord; j++)
+									for(int j = 0, n = -subsWord.KeyWord; j < n; j++)
 									{
 										place.WordI++;
 										RunReturn subRunReturn = RunCode(place, true, true, ref locals);
