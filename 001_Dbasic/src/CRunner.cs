@@ -899,7 +899,7 @@ namespace Dbasic
 						}
 					}
 
-					place.WordI--;
+					place = runReturn.place;
 					compareAnswer = bool.Parse(runReturn.vString);				
 				}
 				cond:

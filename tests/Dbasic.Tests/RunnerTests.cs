@@ -308,23 +308,26 @@ goto f place @next 0
 > K:if G[lvl=5,kw=-9]:"""" V:x G[cond]:> N[imm]:3 G:then V[asg]:a G:= T[imm]:big G:else V[asg]:a G:= T[imm]:small
 > K:if G[lvl=5,kw=-9]:"""" V:x G[cond]:< N[imm]:3 G:then V[asg]:b G:= T[imm]:big G:else V[asg]:b G:= T[imm]:small
 > V[asg,glob]:r1 G:= V:a O:& T:/ O:& V:b
-# If x > 10 Then : r2 = ""A"" : Else If x > 4 And x < 6 Then : r2 = ""B"" : Else : r2 = ""C"" : End If
+# For x = 4 To 12 Step 4
+> K[lvl=@fx]:for V[asg]:x G:= N[imm]:4 G:to N[imm]:12 G:step N[imm]:4
+# If x > 10 Then : r2 = r2 & ""A"" : Else If x > 4 And x < 10 Then : r2 = r2 & ""B"" : Else : r2 = r2 & ""C"" : End If
 > K[lvl=@if]:if V:x G[cond]:> N[imm]:10 G:then
-> V[asg,glob]:r2 G:= T[imm]:A
->@elseif G:""else if"" V:x G[cond]:> N[imm]:4 G:and V:x G[cond]:< N[imm]:6 G:then
-> V[asg,glob]:r2 G:= T[imm]:B
+> V[asg,glob]:r2 G:= V[glob]:r2 O:& T:A
+>@elseif G:""else if"" V:x G[cond]:> N[imm]:4 G:and V:x G[cond]:< N[imm]:10 G:then
+> V[asg,glob]:r2 G:= V[glob]:r2 O:& T:B
 >@else G:else
-> V[asg,glob]:r2 G:= T[imm]:C
+> V[asg,glob]:r2 G:= V[glob]:r2 O:& T:C
 >@endif G:""end if""
-# Select x : Case 1, 2 : r3 = ""low"" : Case 4, 5 : r3 = ""mid"" : Case Else : r3 = ""other"" : End Select
+# Select x : Case 1, 4 : r3 = r3 & ""low "" : Case 8, 9 : r3 = r3 & ""mid "" : Case Else : r3 = r3 & ""other"" : End Select
 > K[lvl=@sel]:select V[imm]:x
->@c1 G:case N[imm]:1 G:, N[imm]:2
-> V[asg,glob]:r3 G:= T[imm]:low
->@c2 G:case N[imm]:4 G:, N[imm]:5
-> V[asg,glob]:r3 G:= T[imm]:mid
+>@c1 G:case N[imm]:1 G:, N[imm]:4
+> V[asg,glob]:r3 G:= V[glob]:r3 O:& T:""low ""
+>@c2 G:case N[imm]:8 G:, N[imm]:9
+> V[asg,glob]:r3 G:= V[glob]:r3 O:& T:""mid ""
 >@c3 G:case G:else
-> V[asg,glob]:r3 G:= T[imm]:other
+> V[asg,glob]:r3 G:= V[glob]:r3 O:& T:other
 >@es G:""end select""
+>@nx G:next
 # For i = 10 To 1 Step -3 : r4 = r4 & i & "","" : Next
 > K[lvl=@f1]:for V[asg]:i G:= N[imm]:10 G:to N[imm]:1 G:step O:- N:3
 > V[asg,glob]:r4 G:= V[glob]:r4 O:& V:i O:& T:,
@@ -370,6 +373,7 @@ goto f place @next 0
 > L:oops
 > V[asg,glob]:r9 G:= T[imm]:recovered
 > G:""end sub""
+goto fx place @nx 0
 goto if branches ""else if"" @elseif 0 else @else 0 ""end if"" @endif 0
 goto sel branches case @c1 0 case @c2 0 case @c3 0 ""end select"" @es 0
 goto f1 place @n1 0
@@ -383,8 +387,8 @@ goto f3 place @n3 0
             using (Program p = Run(listing))
             {
                 Assert.Equal("big/small", p.Global("r1"));
-                Assert.Equal("B", p.Global("r2"));
-                Assert.Equal("mid", p.Global("r3"));
+                Assert.Equal("CBA", p.Global("r2"));
+                Assert.Equal("low mid other", p.Global("r3"));
                 Assert.Equal("10,7,4,1,", p.Global("r4"));
                 Assert.Equal("135", p.Global("r5"));
                 Assert.Equal("7", p.Array("c")[1]);
@@ -423,7 +427,7 @@ goto f3 place @n3 0
         }
 
         [Fact]
-        public void LoopsRunZeroTimesExitOnlyTheirOwnLoopAndReturnLeavesALoopWithItsValue()
+        public void LoopsRunZeroTimesExitOnlyTheirOwnLoopStopOnAFalseFlagAndReturnLeavesALoopWithItsValue()
         {
             string listing = @"
 > G:sub V:app_start
@@ -438,11 +442,18 @@ goto f3 place @n3 0
 > V[asg,glob]:r G:= V[glob]:r O:& V:i O:& V:j
 >@n2 G:next
 >@n1 G:next
-# Do While k < 100 : k = k + 1 : If k = 3 Then Exit : Loop : r = r & ""/"" & k & ""/"" & Find(20)
+# Do While k < 100 : k = k + 1 : If k = 3 Then Exit : Loop : r = r & ""/"" & k
 > K[lvl=@w]:while V:k G[cond]:< N[imm]:100
 > V[asg]:k G:= V:k O:+ N:1
 > K:if G[lvl=5]:"""" V:k G[cond]:= N[imm]:3 G:then K:exit
 >@l G:loop
+> V[asg,glob]:r G:= V[glob]:r O:& T:/ O:& V:k
+# go = true : Do While go : k = k + 1 : If k = 5 Then go = false : Loop : r = r & ""/"" & k & ""/"" & Find(20)
+> V[asg]:go G:= T[imm]:true
+> K[lvl=@w2]:while V[imm]:go
+> V[asg]:k G:= V:k O:+ N:1
+> K:if G[lvl=5]:"""" V:k G[cond]:= N[imm]:5 G:then V[asg]:go G:= T[imm]:false
+>@l2 G:loop
 > V[asg,glob]:r G:= V[glob]:r O:& T:/ O:& V:k O:& T:/ O:& S:find O:( N[imm]:20 O:)
 > G:""end sub""
 # Sub Find(n): For i = 1 To 10 : If i * i > n Then Return i : Next : Return 0
@@ -456,10 +467,11 @@ goto f0 place @n0 0
 goto f1 place @n1 0
 goto f2 place @n2 0
 goto w place @l 0
+goto w2 place @l2 0
 goto f3 place @n3 0
 ";
             using (Program p = Run(listing))
-                Assert.Equal("112131/3/5", p.Global("r"));
+                Assert.Equal("112131/3/5/5", p.Global("r"));
         }
     }
 }
