@@ -271,9 +271,10 @@ goto f place @next 0
 > G:sub V[kw=-3]:add3 V:a V:b V:c
 > K:return V:a O:& V:b O:& V:c
 > G:""end sub""
-# Sub button1_Click: clicks = clicks & Sender
+# Sub button1_Click: clicks = clicks & Sender & "":"" & Sender.Text & "" "" : Sender.Text = ""Done""
 > G:sub V:button1_click
-> V[asg,glob]:clicks G:= V[glob]:clicks O:& K:sender
+> V[asg,glob]:clicks G:= V[glob]:clicks O:& K:sender O:& T:: O:& K:sender G:. P:text O:& T:"" ""
+> K:sender G:. P:text G:= T[imm]:Done
 > G:""end sub""
 # Sub form1_MouseDown(x, y): pos = Sender & "":"" & x & "","" & y
 > G:sub V[kw=-2]:form1_mousedown V:x V:y
@@ -289,7 +290,7 @@ goto f place @next 0
                 p.Do(() => button.PerformClick());
                 MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
                 p.Do(() => mouseDown.Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 15, 27, 0) }));
-                Assert.Equal("button1button1", p.Global("clicks"));
+                Assert.Equal("button1:Click button1:Done ", p.Global("clicks"));
                 Assert.Equal("form1:15,27", p.Global("pos"));
             }
         }
