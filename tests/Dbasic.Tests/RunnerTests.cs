@@ -474,5 +474,56 @@ goto f3 place @n3 0
             using (Program p = Run(listing))
                 Assert.Equal("112131/3/5/5", p.Global("r"));
         }
+
+        [Fact]
+        public void MistakesThatTheRunnerChecksForShowTheirErrorAndStopTheSub()
+        {
+            string listing = @"
+> G:sub V:app_start
+> C:form1 G:. P:show
+> G:""end sub""
+# Sub button1_Click: n = n + 1 : Select n
+> G:sub V:button1_click
+> V[asg,glob]:n G:= V[glob]:n O:+ N:1
+> K[lvl=@s]:select V[glob,imm]:n
+# Case 1 : Goto nowhere
+>@c1 G:case N[imm]:1
+> K:goto L:nowhere
+# Case 2 : Add(1, 2      (no closing parenthesis)
+>@c2 G:case N[imm]:2
+> S:add O:( N[imm]:1 G:, N[imm]:2
+# Case 3 : For c(1, 1) = 1 To 2 : Next
+>@c3 G:case N[imm]:3
+> K[lvl=@f]:for V[asg,glob,arr]:c O:( N[imm]:1 G:, N[imm]:1 O:) G:= N[imm]:1 G:to N[imm]:2
+>@n G:next
+# Case 4 : y = ""abc"" * 2 : End Select : done = n
+>@c4 G:case N[imm]:4
+> V[asg]:y G:= T:abc O:* N:2
+>@es G:""end select""
+> V[asg,glob]:done G:= V[glob,imm]:n
+> G:""end sub""
+> G:sub V[kw=-2]:add V:a V:b
+> K:return V:a O:+ V:b
+> G:""end sub""
+goto s branches case @c1 0 case @c2 0 case @c3 0 case @c4 0 ""end select"" @es 0
+goto f place @n 0
+" + Form + Button;
+            using (Program p = Run(listing))
+            {
+                CEnhancedButton button = p.Control<CEnhancedButton>("button1");
+                string[] errors = { "Line number: 8\r\n\r\n\r\nError description: \r\nCan't find Label: nowhere.",
+                    "Line number: 10\r\n\r\n\r\nError description: \r\nMissing parameters.",
+                    "Line number: 12\r\n\r\n\r\nError description: \r\nCounter maximum dimension is 1.",
+                    "Line number: 15\r\n\r\n\r\nError description: \r\nInput string was not in a correct format." };
+                foreach (string error in errors)
+                {
+                    string box = Program.Answer("Yes", () => button.PerformClick());
+                    Assert.Equal("Basic4ppc|An error occurred on sub button1_click.\r\n\r\n" + error + "\r\nContinue?", box);
+                    Assert.Null(p.Global("done"));
+                }
+                Assert.Null(Program.Answer("Yes", () => button.PerformClick()));
+                Assert.Equal("5", p.Global("done"));
+            }
+        }
     }
 }
