@@ -22,37 +22,6 @@ namespace Dbasic.Tests
             return new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
         }
 
-        // Runs a and answers Yes to every message box that it opens; returns the boxes' texts.
-        static List<string> AnswerAll(Action a)
-        {
-            List<string> seen = new List<string>();
-            Program.Ui(() =>
-            {
-                HashSet<Form> done = new HashSet<Form>();
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-                timer.Interval = 50;
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms)
-                        if (f.GetType().FullName.Contains("MessageBox") && done.Add(f))
-                        {
-                            FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                            seen.Add(text == null ? f.Text : (string)text.GetValue(f));
-                            foreach (Control c in f.Controls)
-                                if (c is Button && c.Text.Replace("&", "") == "Yes")
-                                {
-                                    ((Button)c).PerformClick();
-                                    return;
-                                }
-                        }
-                };
-                timer.Start();
-                try { a(); Application.DoEvents(); }
-                finally { timer.Stop(); timer.Dispose(); }
-            });
-            return seen;
-        }
-
         const string Forms = @"
 screen 200 150
 # Sub App_Start
@@ -133,7 +102,7 @@ design form s:form2 s:Two s:"""" c:#FFFFFF
         {
             using (Program p = new Program())
             {
-                Assert.Empty(AnswerAll(() => p.Start(Forms)));
+                Assert.Empty(Program.AnswerAll("Yes", () => p.Start(Forms)));
                 CEnhancedForm f1 = p.Control<CEnhancedForm>("form1"), f2 = p.Control<CEnhancedForm>("form2");
                 Assert.Same(f1, p.cr.mainForm);
                 Assert.True(Program.Ui(() => f1.Visible));
@@ -227,7 +196,7 @@ design form s:form2 s:Two s:green.bmp c:#FFFFFF
             {
                 Halves(System.IO.Path.Combine(p.dir, "halves.bmp"), 100, 80, Color.Red, Color.Lime);
                 Halves(System.IO.Path.Combine(p.dir, "green.bmp"), 10, 10, Color.Lime, Color.Lime);
-                Assert.Empty(AnswerAll(() => p.Start(Pictures)));
+                Assert.Empty(Program.AnswerAll("Yes", () => p.Start(Pictures)));
                 CEnhancedForm f1 = p.Control<CEnhancedForm>("form1");
                 Assert.Equal(Argb(Color.Blue), p.Global("c1"));
                 Assert.Equal(Color.Blue.ToArgb(), Program.Ui(() => f1.BackColor.ToArgb()));
@@ -342,7 +311,7 @@ design arraylist s:form1 s:aly i:0 i:0 i:0 i:0
             using (Program p = new Program())
             {
                 Halves(System.IO.Path.Combine(p.dir, "dot.bmp"), 20, 20, Color.Red, Color.Lime);
-                Assert.Empty(AnswerAll(() => p.Start(Drawing)));
+                Assert.Empty(Program.AnswerAll("Yes", () => p.Start(Drawing)));
                 Color w = Color.White, red = Color.Red, blue = Color.Blue, lime = Color.Lime;
                 Assert.Equal(Argbs(red, blue, w, Color.FromArgb(0, 128, 0), red, w, blue,
                     red, blue, w, red, lime, red, lime), p.Global("g"));
@@ -403,7 +372,7 @@ design form s:form1 s:Layers s:"""" c:#FFFFFF
             using (Program p = new Program())
             {
                 Halves(System.IO.Path.Combine(p.dir, "dot.bmp"), 20, 20, Color.Red, Color.Lime);
-                Assert.Empty(AnswerAll(() => p.Start(ForeLayer)));
+                Assert.Empty(Program.AnswerAll("Yes", () => p.Start(ForeLayer)));
                 Color t = Color.Magenta, blue = Color.Blue, yellow = Color.Yellow, black = Color.Black, cyan = Color.Cyan, red = Color.Red;
                 Assert.Equal("true", p.Global("fl"));
                 Assert.Equal(Argbs(t, yellow, black, cyan, red, red, t), p.Global("f"));
@@ -476,7 +445,7 @@ design form s:form2 s:Two s:"""" c:#FFFFFF
         {
             using (Program p = new Program())
             {
-                List<string> boxes = AnswerAll(() => p.Start(Mistakes));
+                List<string> boxes = Program.AnswerAll("Yes", () => p.Start(Mistakes));
                 // showing the shown form again runs its show sub but keeps one form in the display order;
                 // closing a form that was never shown does nothing
                 Assert.Equal("SS12345end", p.Global("log"));

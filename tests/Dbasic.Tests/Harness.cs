@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -75,7 +76,11 @@ namespace Dbasic.Tests
 
         public void Start(string listing, params string[] args)
         {
-            byte[] compiled = B4PCompiler.ListingCompiler.Compile(listing);
+            Start(B4PCompiler.ListingCompiler.Compile(listing), args);
+        }
+
+        public void Start(byte[] compiled, params string[] args)
+        {
             Ui(() =>
             {
                 cr = new CRunner();
@@ -120,23 +125,31 @@ namespace Dbasic.Tests
         // Returns the box's title and text ("title|text"), or null when no box opened.
         public static string Answer(string answer, Action a)
         {
-            string seen = null;
+            List<string> seen = AnswerAll(answer, a);
+            return seen.Count == 0 ? null : seen[0];
+        }
+
+        // Runs a and answers every message box that it opens with the button named answer; returns their
+        // titles and texts ("title|text") in the order they opened.
+        public static List<string> AnswerAll(string answer, Action a)
+        {
+            List<string> seen = new List<string>();
             Ui(() =>
             {
+                HashSet<Form> done = new HashSet<Form>();
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
                 timer.Interval = 50;
                 timer.Tick += (s, e) =>
                 {
                     foreach (Form f in Application.OpenForms)
                     {
-                        if (!f.GetType().FullName.Contains("MessageBox"))
+                        if (!f.GetType().FullName.Contains("MessageBox") || !done.Add(f))
                             continue;
                         FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                        seen = f.Text + "|" + (text == null ? "" : (string)text.GetValue(f));
+                        seen.Add(f.Text + "|" + (text == null ? "" : (string)text.GetValue(f)));
                         foreach (System.Windows.Forms.Control c in f.Controls)
                             if (c is Button && c.Text.Replace("&", "") == answer)
                             {
-                                timer.Stop();
                                 ((Button)c).PerformClick();
                                 return;
                             }

@@ -27,22 +27,11 @@ namespace Dbasic.Tests
             return p;
         }
 
-        // What Program.Start does, with compiled bytes that the test damaged.
+        // Starts compiled bytes that the test damaged.
         static Program StartBytes(byte[] compiled)
         {
             Program p = new Program();
-            Program.Ui(() =>
-            {
-                p.cr = new CRunner();
-                p.cr.globals.Arrays = new Hashtable();
-                p.cr.globals.Reg = new Hashtable();
-                p.cr.globals.Arrays.Add("args", new string[0]);
-                CRunner.b4pDir = p.dir;
-                p.cr.alFormsDisplayOrder = new ArrayList();
-                p.cr.CBuildDesigner = new CBuildDesigner(p.cr);
-                p.cr.CBuildDesigner.OpenCompiled3(new MemoryStream(compiled));
-                Application.DoEvents();
-            });
+            p.Start(compiled);
             return p;
         }
 
