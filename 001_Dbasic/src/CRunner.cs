@@ -336,6 +336,7 @@ namespace Dbasic
 				double[] sNum = null;
 				bool IIFflag = false;
 				int firstNumI = 2;
+				int negNumI = 0;
 				if(!returnType && firstWordPlaceFromSTRING > 0)
 					firstWordPlaceFromMATH = firstWordPlaceFromSTRING;
 				while(place.LineI < lines.Count)
@@ -345,6 +346,11 @@ namespace Dbasic
 					{
 						place.WordI++;
 						word = (Word)line.words[place.WordI];
+						if(negNumI > 0 && firstNumI > negNumI)
+						{
+							sNum[negNumI] = -sNum[negNumI];
+							negNumI = 0;
+						}
 						if(!srchFmla)
 						{
 							srchFmla = true;
@@ -413,6 +419,8 @@ namespace Dbasic
 											if(IIFflag)
 												sNum[firstNumI++] = 0;
 										}
+										else if(IIFflag && "+-*/^d".IndexOf(s[s.Length - 1]) > -1)
+											negNumI = firstNumI;
 									}
 									if(IIFflag && word.Value == "(" && s.Length > 0 && s[s.Length - 1] == '-')
 										sNum[firstNumI++] = 1;
@@ -559,6 +567,8 @@ namespace Dbasic
 					{
 						if(IIFflag)
 						{
+							if(negNumI > 0)
+								sNum[negNumI] = -sNum[negNumI];
 							vDouble = calcSolvedFormula(wordX.Level, sNum);
 							return new RunReturn(place, vDouble.ToString(cul), vDouble,word);
 						}

@@ -183,14 +183,16 @@ namespace Dbasic.Tests
 > V[asg]:e G:= T:n= O:& V:i O:* N:2 O:+ N:1 O:& T:! O:& V:i O:- N:1 O:/ N:2
 # h = 2 - (i - 1) * 3
 > V[asg]:h G:= N:2 O:- O:( V:i O:- N:1 O:) O:* N:3
-# log = log & a & "" "" & b & "" "" & c & "" "" & d & "" "" & e & "" "" & h & ""|""
-> V[asg,glob]:log G:= V[glob]:log O:& V:a O:& T:"" "" O:& V:b O:& T:"" "" O:& V:c O:& T:"" "" O:& V:d O:& T:"" "" O:& V:e O:& T:"" "" O:& V:h O:& T:|
+# k = 2 * -i + 8 / -2 - -i + 3 * -(i + 1)   (a minus right after another operator)
+> V[asg]:k G:= N:2 O:* O:- V:i O:+ N:8 O:/ O:- N:2 O:- O:- V:i O:+ N:3 O:* O:- O:( V:i O:+ N:1 O:)
+# log = log & a & "" "" & b & "" "" & c & "" "" & d & "" "" & e & "" "" & h & "" "" & k & ""|""
+> V[asg,glob]:log G:= V[glob]:log O:& V:a O:& T:"" "" O:& V:b O:& T:"" "" O:& V:c O:& T:"" "" O:& V:d O:& T:"" "" O:& V:e O:& T:"" "" O:& V:h O:& T:"" "" O:& V:k O:& T:|
 >@next G:next
 > G:""end sub""
 goto f place @next 0
 ";
             using (Program p = Run(listing))
-                Assert.Equal("47.5 3 9 500.1 n=3!0.5 2|47.5 3 3 500.1 n=5!1.5 -1|47.5 3 -0.5 500.1 n=7!2.5 -4|", p.Global("log"));
+                Assert.Equal("47.5 3 9 500.1 n=3!0.5 2 -11|47.5 3 3 500.1 n=5!1.5 -1 -15|47.5 3 -0.5 500.1 n=7!2.5 -4 -19|", p.Global("log"));
         }
 
         [Fact]
