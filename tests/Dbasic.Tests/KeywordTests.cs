@@ -349,7 +349,7 @@ design timer s:form1 s:timer1 i:0 i:0 s:50
                 Assert.Equal(Color.FromArgb(255, 128, 0).ToArgb().ToString(), p.Global("vrgb"));
                 Assert.Equal(Color.FromArgb(0, 255, 0), p.cr.TransColor);
                 Assert.Equal("false", p.Global("vcppc"));
-                Assert.InRange(double.Parse(p.Global("vslept"), CultureInfo.InvariantCulture), 3000000, 30000000);
+                Assert.InRange(double.Parse(p.Global("vslept"), CultureInfo.InvariantCulture), 2900000, 30000000);   // Mono's Sleep(300) may end a little before the clock shows 300 ms
                 Assert.Equal("", p.Global("vbefore"));
                 Assert.Equal("1", p.Global("vafter"));
                 Assert.Equal(Cursors.WaitCursor, Program.Ui(() => Cursor.Current));
