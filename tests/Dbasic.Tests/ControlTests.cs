@@ -382,14 +382,15 @@ menu Form1 mHelp Help b:0 b:0");
 				foreach (Form f in Application.OpenForms)
 					if (f.GetType().FullName.EndsWith("CommonDialog+DialogForm") && f.Visible)
 					{
-						timer.Stop();
-						seen = f.Text + "|";
+						// (tried again on each tick until the dialog closes: it may still be filling itself in)
+						string types = f.Text + "|";
 						foreach (Control c in f.Controls)
 							if (c.GetType() == typeof(ComboBox) && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown)
 								c.Text = file;
 							else if (c.GetType() == typeof(ComboBox))
 								foreach (object item in ((ComboBox)c).Items)
-									seen += item + ",";
+									types += item + ",";
+						seen = types;
 						foreach (Control c in f.Controls)
 							if (c is Button && c.Text == answer)
 							{
