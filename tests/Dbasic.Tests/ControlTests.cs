@@ -422,6 +422,9 @@ savedialog form1 sd 0 0 All|*.*");
 				File.WriteAllText(file, "x");
 				Assert.Equal("Open|Data,Text,", AnswerFile("Open", file, () => p.Control<Button>("open").PerformClick()));
 				Assert.Equal("1" + file, p.Global("r"));
+				// Mono's file dialog may still be finishing its work in the background: opening the next one at
+				// once can leave that one stuck, half drawn
+				Pump(() => false, 300);
 
 				Assert.Equal("Save As|All,", AnswerFile("Cancel", "", () => p.Control<Button>("save").PerformClick()));
 				Assert.Equal("2out.txt", p.Global("r"));
