@@ -84,13 +84,6 @@ namespace Dbasic.Tests
 				Do(() => wndProc.Invoke(c, new object[] { Message.Create(c.Handle, 0x102, (IntPtr)k, IntPtr.Zero) }));
 		}
 
-		// Lets the program's timers tick on the UI thread until done() or ms have passed.
-		static void Pump(Func<bool> done, int ms = 5000)
-		{
-			DateTime end = DateTime.Now.AddMilliseconds(ms);
-			while (!done() && DateTime.Now < end)
-				Do(() => { Application.DoEvents(); System.Threading.Thread.Sleep(10); });
-		}
 
 		static int Pixel(Control c, int x, int y)
 		{
@@ -164,7 +157,7 @@ radiobtn panel1 radiobtn2 5 30 100 20 R2 + b:1 f:9");
 				Assert.False(p.Control<CEnhancedRadioBtn>("radiobtn2").Checked);
 				Raise(p.Control("panel1"), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 7, 8, 0));
 				Assert.Equal("7,8", p.Global("m"));
-				Pump(() => p.Global("t") != null);
+				Program.Pump(() => p.Global("t") != null, 5000);
 				Assert.Equal("timer1", p.Global("t"));
 				Assert.False(p.Control<CEnhancedTimer>("timer1").Enabled);
 			}
@@ -211,8 +204,8 @@ radiobtn panel1 radiobtn2 5 30 100 20 R2 + b:1 f:9");
 				Assert.Equal("hit", p.Control<CEnhancedLabel>("l1").Text);
 
 				// three ticks, then the sub disables the timer
-				Pump(() => !p.Control<CEnhancedTimer>("tm1").Enabled);
-				Pump(() => false, 200);
+				Program.Pump(() => !p.Control<CEnhancedTimer>("tm1").Enabled, 5000);
+				Program.Pump(() => false, 200);
 				Assert.Equal("3|tm120", p.Global("n") + "|" + p.Global("t"));
 			}
 		}
@@ -424,7 +417,7 @@ savedialog form1 sd 0 0 All|*.*");
 				Assert.Equal("1" + file, p.Global("r"));
 				// Mono's file dialog may still be finishing its work in the background: opening the next one at
 				// once can leave that one stuck, half drawn
-				Pump(() => false, 300);
+				Program.Pump(() => false, 300);
 
 				Assert.Equal("Save As|All,", AnswerFile("Cancel", "", () => p.Control<Button>("save").PerformClick()));
 				Assert.Equal("2out.txt", p.Global("r"));

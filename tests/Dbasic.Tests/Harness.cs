@@ -115,6 +115,15 @@ namespace Dbasic.Tests
             return (string[])cr.globals.Arrays[name];
         }
 
+        // Lets the UI thread run its messages (timers, and events that other threads hand to it with
+        // Control.Invoke, which waits for this thread) until done() or ms have passed.
+        public static void Pump(Func<bool> done, int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (!done() && DateTime.Now < end)
+                Ui(() => { Application.DoEvents(); Thread.Sleep(10); });
+        }
+
         // Runs a on the UI thread, then lets the queued window messages run.
         public void Do(Action a)
         {

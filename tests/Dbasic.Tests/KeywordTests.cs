@@ -407,7 +407,7 @@ design form s:form1 s:Closing s:"""" c:#FFFFFF
 ", out ended);
             // With no loop of its own, the thread's quit goes to Mono's shared parking window, whose messages the
             // harness's thread takes: let it take this one now, or a later test's message box closes on it.
-            Program.Ui(() => { for (int i = 0; i < 30; i++) { Application.DoEvents(); Thread.Sleep(10); } });
+            Program.Pump(() => false, 300);
             Assert.True(ended);
             Assert.True(cr.blnQuitFlag);
             Assert.Equal(0, cr.htControls.Count);

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Dbasic;
 using Dbasic.EnhancedControls;
@@ -143,17 +142,6 @@ object t1:Tally
             }
         }
 
-        // Runs the UI thread's messages until done() (events from other threads reach the program through
-        // Control.Invoke, which waits for this thread to pump).
-        static void PumpUntil(Func<bool> done)
-        {
-            Program.Ui(() =>
-            {
-                Stopwatch sw = Stopwatch.StartNew();
-                while (!done() && sw.ElapsedMilliseconds < 30000) { Application.DoEvents(); Thread.Sleep(10); }
-            });
-        }
-
         static string[] Wavs(string dir)
         {
             return Directory.Exists(dir) ? Directory.GetFiles(dir, "speech_*.wav").OrderBy(f => f).ToArray() : new string[0];
@@ -224,7 +212,7 @@ design form s:form1 s:Speech s:"""" c:#FFFFFF
                 try
                 {
                     p.Start(Speech);
-                    PumpUntil(() => p.Global("log").EndsWith("|Sww.www.E") && Wavs(wavDir).Length == 3);
+                    Program.Pump(() => p.Global("log").EndsWith("|Sww.www.E") && Wavs(wavDir).Length == 3, 30000);
                 }
                 finally { Environment.SetEnvironmentVariable("SPEECHLIB_OUTPUT_DIR", null); }
 
