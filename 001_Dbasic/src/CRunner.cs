@@ -1446,41 +1446,7 @@ namespace Dbasic
 				alFmla.Add(opr);
 				alFmla.Add(b);
 			}
-			switch (opr)
-			{
-				case 1://+
-					Num[a].val += Num[b].val;
-					break;
-
-				case 2://-
-					Num[a].val -= Num[b].val;
-					break;
-
-				case 3://*
-					Num[a].val *= Num[b].val;
-					break;
-
-				case 4:// /
-					Num[a].val /= Num[b].val;
-					break;
-
-				case 5://^
-					Num[a].val = Math.Pow(Num[a].val, Num[b].val);
-					break;
-
-				case 15://F
-					Num[a].val *= Math.Pow(10, Num[b].val);
-					break;
-
-				case 16://f
-					Num[a].val *= Math.Pow(10, -Num[b].val);
-					break;
-
-				case 17://m
-					Num[a].val %= Num[b].val;
-					break;
-
-			}
+			Num[a].val = calcOpr(Num[a].val, opr, Num[b].val);
 		}
 
 		private int CvrtOprToInt(char oprS)

@@ -7,39 +7,32 @@ namespace Dbasic
 		//replays one step of a formula that calcFormula stored in alFmla
 		private void calcSolvedBinOpr(int a, int opr, int b, double[] sNum)
 		{
+			sNum[a] = calcOpr(sNum[a], opr, sNum[b]);
+		}
+
+		//one operator of a formula (the numbers of CvrtOprToInt), for calcBinOpr and calcSolvedBinOpr
+		private static double calcOpr(double a, int opr, double b)
+		{
 			switch (opr)
 			{
 				case 1://+
-					sNum[a] += sNum[b];
-					break;
-
+					return a + b;
 				case 2://-
-					sNum[a] -= sNum[b];
-					break;
-
+					return a - b;
 				case 3://*
-					sNum[a] *= sNum[b];
-					break;
-
+					return a * b;
 				case 4:// /
-					sNum[a] /= sNum[b];
-					break;
-
+					return a / b;
 				case 5://^
-					sNum[a] = Math.Pow(sNum[a], sNum[b]);
-					break;
-
+					return Math.Pow(a, b);
 				case 15://F
-					sNum[a] *= Math.Pow(10, sNum[b]);
-					break;
-
+					return a * Math.Pow(10, b);
 				case 16://f
-					sNum[a] *= Math.Pow(10, -sNum[b]);
-					break;
-
+					return a * Math.Pow(10, -b);
 				case 17://m
-					sNum[a] %= sNum[b];
-					break;
+					return a % b;
+				default:
+					return a;
 			}
 		}
 	}
