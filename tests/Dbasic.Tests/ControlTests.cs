@@ -262,7 +262,9 @@ textbox form1 t2 10 80 100 22 ~ + b:1 f:9");
 				+ Sub("$_gotfocus", "V[asg,glob]:$f G:= T[imm]:got");
 			string listing = Show + items.Replace("$", "lb") + items.Replace("$", "cb") + "> G:\"end sub\"\n"
 				+ subs.Replace("$", "lb") + subs.Replace("$", "cb")
-				+ Sub("clear_click", "C:lb G:. P:clear", "C:cb G:. P:clear", "V[asg,glob]:n G:= " + Get("lb.count cb.count"))
+				+ Sub("clear_click", "C[asg]:lb G:. P:removeat O:( N[imm]:0 O:)", "C[asg]:cb G:. P:removeat O:( N[imm]:0 O:)",
+					"V[asg,glob]:m G:= " + Get("lb.count cb.count cb.selectedindex") + " O:& C:cb G:. P:item O:( N[imm]:0 O:)",
+					"C:lb G:. P:clear", "C:cb G:. P:clear", "V[asg,glob]:n G:= " + Get("lb.count cb.count"))
 				+ Sub("bad_click", "V[asg,glob]:x G:= C:lb G:. P:item O:( N[imm]:9 O:)") + Design(@"
 listbox form1 lb 10 10 100 80 ~ + 2 a b f:9
 combo form1 cb 10 100 100 20 ~ + 2 a b f:9
@@ -282,10 +284,10 @@ button form1 bad 80 130 60 20 Bad + f:9");
 				Assert.StartsWith("Basic4ppc|An error occurred on sub bad_click.", Box(() => p.Control<Button>("bad").PerformClick()));
 				Assert.Null(p.Global("x"));
 
-				// clearing the selected items runs no selection sub
+				// removing, then clearing, the selected items runs no selection sub
 				Do(() => p.Control<Button>("clear").PerformClick());
-				Assert.Equal("00", p.Global("n"));
-				Assert.Equal("1y,0z,", p.Global("lbv"));
+				Assert.Equal("11-1y|00", p.Global("m") + "|" + p.Global("n"));
+				Assert.Equal("1y,0z,|1y,0z,", p.Global("lbv") + "|" + p.Global("cbv"));
 			}
 		}
 

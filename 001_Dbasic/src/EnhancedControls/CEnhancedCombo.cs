@@ -8,5 +8,11 @@ namespace Dbasic.EnhancedControls
         public string name;
 
         public string propName { get { return name; } }
+
+        // Mono's combo deselects an item it removes (RemoveAt, Remove) and tells of it; Windows' removes it quietly.
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            if (SelectedIndex != -1) base.OnSelectedIndexChanged(e);
+        }
     }
 }
