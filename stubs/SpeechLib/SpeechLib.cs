@@ -124,7 +124,8 @@ namespace SpeechLib
     {
       var start = StartStream; if (start != null) start(stream, 0);
       RunEspeak(args + "\"" + file + "\"", text);
-      long bytes = Math.Max(0, new FileInfo(file).Length - 44);   // audio after the WAV header
+      // audio after the WAV header; espeak-ng writes no file for a text with nothing to say
+      long bytes = File.Exists(file) ? Math.Max(0, new FileInfo(file).Length - 44) : 0;
       Func<int, object> at = c => text.Length == 0 ? 0 : bytes * c / text.Length;
       foreach (Match s in Regex.Matches(text, @"\S.*?(?:[.!?]+(?=\s|$)|$)", RegexOptions.Singleline))
       {
