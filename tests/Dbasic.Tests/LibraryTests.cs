@@ -200,21 +200,28 @@ design form s:form1 s:Speech s:"""" c:#FFFFFF
 > G:""end sub""
 ";
 
+        // Starts the listing with SpeechLibDesktop and the SpeechLib stand-in in the program's folder and runs
+        // the steps, the WAV files going to its folder wav.
+        internal static void StartWithSpeech(Program p, string listing, Action steps)
+        {
+            foreach (string dll in new[] { "SpeechLibDesktop.dll", "SpeechLib.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), Path.Combine(p.dir, dll));
+            Environment.SetEnvironmentVariable("SPEECHLIB_OUTPUT_DIR", Path.Combine(p.dir, "wav"));
+            try
+            {
+                p.Start(listing);
+                steps();
+            }
+            finally { Environment.SetEnvironmentVariable("SPEECHLIB_OUTPUT_DIR", null); }
+        }
+
         [Fact]
         public void SpeechLibDesktopSpeaksWithItsSettingsAndRunsTheEventSubs()
         {
             using (Program p = new Program())
             {
-                foreach (string dll in new[] { "SpeechLibDesktop.dll", "SpeechLib.dll" })
-                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), Path.Combine(p.dir, dll));
                 string wavDir = Path.Combine(p.dir, "wav");
-                Environment.SetEnvironmentVariable("SPEECHLIB_OUTPUT_DIR", wavDir);
-                try
-                {
-                    p.Start(Speech);
-                    Program.Pump(() => p.Global("log").EndsWith("|Sww.www.E") && Wavs(wavDir).Length == 3, 30000);
-                }
-                finally { Environment.SetEnvironmentVariable("SPEECHLIB_OUTPUT_DIR", null); }
+                StartWithSpeech(p, Speech, () => Program.Pump(() => p.Global("log").EndsWith("|Sww.www.E") && Wavs(wavDir).Length == 3, 30000));
 
                 Assert.Equal("Sww.www.ESww.www.E|Sww.www.E", p.Global("log"));
                 Process es = Process.Start(new ProcessStartInfo("espeak-ng", "--voices") { UseShellExecute = false, RedirectStandardOutput = true });

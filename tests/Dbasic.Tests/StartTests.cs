@@ -30,5 +30,21 @@ namespace Dbasic.Tests
                 Assert.Equal("Clicked", label.Text);
             }
         }
+
+        [Fact]
+        public void SpeechExampleSaysTheTextBoxTextToAWavFileAndTheLabelShowsItWasSaid()
+        {
+            using (Program p = new Program())
+            {
+                LibraryTests.StartWithSpeech(p, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Speech.lst")), () =>
+                {
+                    p.Do(() => p.Control<CEnhancedTextBox>("textbox1").Text = "Good morning");
+                    p.Do(() => p.Control<CEnhancedButton>("button1").PerformClick());
+                });
+
+                Assert.Equal("Said: Good morning", p.Control<CEnhancedLabel>("label1").Text);
+                Assert.True(new FileInfo(Assert.Single(Directory.GetFiles(Path.Combine(p.dir, "wav"), "*.wav"))).Length > 10000);
+            }
+        }
     }
 }
