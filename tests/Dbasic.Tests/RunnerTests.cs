@@ -43,6 +43,15 @@ namespace Dbasic.Tests
                 " G:then V[asg,glob]:r G:= V[glob]:r O:& T:1 G:else V[asg,glob]:r G:= V[glob]:r O:& T:0\n";
         }
 
+        // The program has ended: quit flag set, no main form, no controls, its form disposed.
+        static void AssertEnded(Program p, Form form)
+        {
+            Assert.True(p.cr.blnQuitFlag);
+            Assert.Null(p.cr.mainForm);
+            Assert.Empty(p.cr.htControls);
+            Assert.True(Program.Ui(() => form.IsDisposed));
+        }
+
         [Fact]
         public void GlobalsRunsBeforeAppStartWhichSeesGlobalsAndArgsAndClosingTheMainFormEndsTheProgram()
         {
@@ -71,10 +80,7 @@ namespace Dbasic.Tests
                 p.Do(() => form.Close());
 
                 Assert.Equal("ready/two/3", p.Global("closed"));
-                Assert.True(p.cr.blnQuitFlag);
-                Assert.Null(p.cr.mainForm);
-                Assert.Empty(p.cr.htControls);
-                Assert.True(Program.Ui(() => form.IsDisposed));
+                AssertEnded(p, form);
             }
         }
 
@@ -157,10 +163,7 @@ namespace Dbasic.Tests
 
                 Assert.StartsWith("Basic4ppc|An error occurred on sub bad.", box);
                 Assert.Equal("2", p.Global("clicks"));
-                Assert.True(p.cr.blnQuitFlag);
-                Assert.Null(p.cr.mainForm);
-                Assert.Empty(p.cr.htControls);
-                Assert.True(Program.Ui(() => form.IsDisposed));
+                AssertEnded(p, form);
             }
         }
 
