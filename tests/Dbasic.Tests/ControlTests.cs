@@ -249,7 +249,7 @@ textbox form1 t2 10 80 100 22 ~ + b:1 f:9");
 		public void ListBoxAndComboChangeTheirItemsAndTheSelectionSubGetsIndexAndValue()
 		{
 			// $.Add("c"): $.Insert(0, "z"): $.Remove("a"): $.RemoveAt(1): $.Item(1) = "y"
-			// $s = $.Count & $.Item(0) & $.Item(1) & $.SelectedIndex: $.SelectedIndex = 1
+			// $s = $.Count & $.Item(0) & $.Item(1) & $.SelectedIndex: $.SelectedIndex = 1: $.SelectedIndex = -1: $.SelectedIndex = 1
 			string items = @"
 > C[asg]:$ G:. P:add O:( T[imm]:c O:)
 > C[asg]:$ G:. P:insert O:( N[imm]:0 G:, T[imm]:z O:)
@@ -257,6 +257,8 @@ textbox form1 t2 10 80 100 22 ~ + b:1 f:9");
 > C[asg]:$ G:. P:removeat O:( N[imm]:1 O:)
 > C[asg]:$ G:. P:item O:( N[imm]:1 O:) G:= T[imm]:y
 > V[asg,glob]:$s G:= C:$ G:. P:count O:& C:$ G:. P:item O:( N[imm]:0 O:) O:& C:$ G:. P:item O:( N[imm]:1 O:) O:& C:$ G:. P:selectedindex
+> C[asg]:$ G:. P:selectedindex G:= N[imm]:1
+> C[asg]:$ G:. P:selectedindex G:= N[imm]:-1
 > C[asg]:$ G:. P:selectedindex G:= N[imm]:1
 ", subs = Sub("$_selectionchanged index value", "V[asg,glob]:$v G:= V[glob]:$v O:& V:index O:& V:value O:& T:,")
 				+ Sub("$_gotfocus", "V[asg,glob]:$f G:= T[imm]:got");
@@ -275,10 +277,10 @@ button form1 bad 80 130 60 20 Bad + f:9");
 				ListBox lb = p.Control<ListBox>("lb");
 				ComboBox cb = p.Control<ComboBox>("cb");
 				foreach (string n in new[] { "lb", "cb" })
-					Assert.Equal("2zy-1|1y,", p.Global(n + "s") + "|" + p.Global(n + "v"));
+					Assert.Equal("2zy-1|1y,-1,1y,", p.Global(n + "s") + "|" + p.Global(n + "v"));
 
 				Do(() => { lb.SelectedIndex = 0; cb.SelectedIndex = 0; lb.Focus(); });
-				Assert.Equal("1y,0z,|1y,0z,|got", p.Global("lbv") + "|" + p.Global("cbv") + "|" + p.Global("lbf"));
+				Assert.Equal("1y,-1,1y,0z,|1y,-1,1y,0z,|got", p.Global("lbv") + "|" + p.Global("cbv") + "|" + p.Global("lbf"));
 
 				// an item out of range stops the sub with the error
 				Assert.StartsWith("Basic4ppc|An error occurred on sub bad_click.", Box(() => p.Control<Button>("bad").PerformClick()));
@@ -287,7 +289,7 @@ button form1 bad 80 130 60 20 Bad + f:9");
 				// removing, then clearing, the selected items runs no selection sub
 				Do(() => p.Control<Button>("clear").PerformClick());
 				Assert.Equal("11-1y|00", p.Global("m") + "|" + p.Global("n"));
-				Assert.Equal("1y,0z,|1y,0z,", p.Global("lbv") + "|" + p.Global("cbv"));
+				Assert.Equal("1y,-1,1y,0z,|1y,-1,1y,0z,", p.Global("lbv") + "|" + p.Global("cbv"));
 			}
 		}
 
@@ -477,20 +479,20 @@ savedialog form1 sd 0 0 All|*.*");
 					q => "K:control O:( V:c O:) G:. P:" + q)) + " O:& T:,\n> G:\"end sub\"")
 				// Sub go_Click: Control("L1").Dispose: x = Control("l1").Text
 				+ Sub("go_click", "K:control O:( T[imm]:L1 O:) G:. P:dispose", "V[asg,glob]:x G:= K:control O:( T[imm]:l1 O:) G:. P:text") + Design(@"
-button form1 go 150 200 60 20 Go + f:9
-button form1 b1 10 10 60 20 B + f:9
-label form1 l1 10 10 60 20 L + f:9
-textbox form1 t1 10 10 60 20 T + b:1 f:9
-checkbox form1 c1 10 10 60 20 C + b:1 f:9
-radiobtn form1 r1 10 10 60 20 R + b:1 f:9
-combo form1 cb1 10 10 60 20 ~ + 0 f:9
-listbox form1 lb1 10 10 60 40 ~ + 0 f:9
-panel form1 p1 10 10 60 40 c:#C0C0C0 b:1 b:1
-image form1 img1 10 10 40 40 cNormalImage ~ c:#FFFFFF b:1 b:1
-imagebutton form1 ib1 10 10 40 40 I c:#D4D0C8 c:#000000 cNormalImage ~ b:0 b:1 b:1 f:9
-numupdown form1 n1 10 10 60 5 10 c:#FFFFFF b:1 b:1
-datetime form1 dt1 10 10 100 22 ~ + f:9");
-			using (Program p = Run(listing))
+button Form1 go 150 200 60 20 Go + f:9
+button Form1 b1 10 10 60 20 B + f:9
+label Form1 l1 10 10 60 20 L + f:9
+textbox Form1 t1 10 10 60 20 T + b:1 f:9
+checkbox Form1 c1 10 10 60 20 C + b:1 f:9
+radiobtn Form1 r1 10 10 60 20 R + b:1 f:9
+combo Form1 cb1 10 10 60 20 ~ + 0 f:9
+listbox Form1 lb1 10 10 60 40 ~ + 0 f:9
+panel Form1 p1 10 10 60 40 c:#C0C0C0 b:1 b:1
+image Form1 img1 10 10 40 40 cNormalImage ~ c:#FFFFFF b:1 b:1
+imagebutton Form1 ib1 10 10 40 40 I c:#D4D0C8 c:#000000 cNormalImage ~ b:0 b:1 b:1 f:9
+numupdown Form1 n1 10 10 60 5 10 c:#FFFFFF b:1 b:1
+datetime Form1 dt1 10 10 100 22 ~ + f:9");
+			using (Program p = Run(listing)) // each record names its parent "Form1", capital and all
 			{
 				string expected = "";
 				foreach (string n in names)

@@ -46,10 +46,11 @@ namespace Dbasic.Tests
 > C[asg]:al1 G:. P:item O:( N[imm]:0 O:) G:= T:Pe O:& T:ar
 > C[asg]:al1 G:. P:remove O:( T[imm]:cherry O:)
 > V[asg,glob]:s2 G:= " + Join("al1", 3) + @"
-# i1 = al1.IndexOf(""banana"") : i2 = al1.IndexOf(""Pear"", 1, 2) : i3 = al1.IndexOf(""banana"", 1, 2)
+# i1 = al1.IndexOf(""banana"") : i2 = al1.IndexOf(""Pear"", 1, 2) : i3 = al1.IndexOf(""banana"", 1, 2) : i4 = al1.IndexOf(""banana"", 2, 2)
 > V[asg,glob]:i1 G:= C:al1 G:. P:indexof O:( T[imm]:banana O:)
 > V[asg,glob]:i2 G:= C:al1 G:. P:indexof O:( T[imm]:Pear G:, N[imm]:1 G:, N[imm]:2 O:)
 > V[asg,glob]:i3 G:= C:al1 G:. P:indexof O:( T[imm]:banana G:, N[imm]:1 G:, N[imm]:2 O:)
+> V[asg,glob]:i4 G:= C:al1 G:. P:indexof O:( T[imm]:banana G:, N[imm]:2 G:, N[imm]:2 O:)
 # al1.Sort(cCaseSensitive) : s3 = ...
 > C[asg]:al1 G:. P:sort O:( N[imm]:0 O:)
 > V[asg,glob]:s3 G:= " + Join("al1", 3) + @"
@@ -85,6 +86,7 @@ design arraylist s:form1 s:AL1 i:0 i:0 i:0 i:0
                 Assert.Equal("2", p.Global("i1"));
                 Assert.Equal("-1", p.Global("i2"));
                 Assert.Equal("2", p.Global("i3"));
+                Assert.Equal("2", p.Global("i4")); // from 2 to 2: the end is an index, not a count
                 Assert.Equal("Apple,banana,Pear", p.Global("s3"));
                 Assert.Equal("apple,apple,banana,pear", p.Global("s4").ToLowerInvariant());
                 Assert.Equal("-2.5,9,10,100", p.Global("s5"));

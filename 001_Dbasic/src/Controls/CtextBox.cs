@@ -302,7 +302,7 @@ namespace Dbasic.Controls
           
           CRunner.htControls.Add(txt.name, new WrapControl((Control)txt, this));
 
-          Control ctrl =  (Control)((WrapControl)CRunner.htControls[parentName]).control;
+          Control ctrl =  (Control)((WrapControl)CRunner.htControls[parentName.ToLower()]).control;
           ctrl.Controls.Add((Control)txt);
 
           AddEvents(txt);

@@ -174,7 +174,7 @@ namespace Dbasic.Controls
 			panel.Enabled = enabled;
 			panel.Visible = visible;
 			CRunner.htControls.Add(panel.name, new WrapControl(panel, this));
-			System.Windows.Forms.Form parent = (System.Windows.Forms.Form) ((WrapControl)CRunner.htControls[parentName]).control;
+			System.Windows.Forms.Form parent = (System.Windows.Forms.Form) ((WrapControl)CRunner.htControls[parentName.ToLower()]).control;
 			parent.Controls.Add(panel);
 
 			AddEvents(panel);

@@ -211,7 +211,7 @@ namespace Dbasic.Controls
 			radioBtn.Checked = isChecked;
 			radioBtn.Font = new System.Drawing.Font(radioBtn.Font.Name,fontSize,radioBtn.Font.Style);
 			CRunner.htControls.Add(radioBtn.name, new WrapControl(radioBtn, this));
-			Control parent = (Control) ((WrapControl)CRunner.htControls[name2]).control;
+			Control parent = (Control) ((WrapControl)CRunner.htControls[name2.ToLower()]).control;
 			parent.Controls.Add(radioBtn);
 
 			AddEvents(radioBtn);

@@ -88,7 +88,7 @@ namespace Dbasic.EnhancedControls
 
             set
             {
-                Value = DateTime.Parse(value);
+                Value = DateTime.Parse(value, Dbasic.CRunner.cul);
             }
         }
 
@@ -197,6 +197,7 @@ namespace Dbasic.EnhancedControls
             if ((m_bmp == null) || (m_bmp.Width != Width) || 
                 (m_bmp.Height != Height))
             {
+                if (m_bmp != null) { m_graphics.Dispose(); m_bmp.Dispose(); }
                 m_bmp = new Bitmap(Width, Height);
                 m_graphics = Graphics.FromImage(m_bmp);
 
@@ -224,6 +225,7 @@ namespace Dbasic.EnhancedControls
 
             if ((m_brushFore == null) || (m_brushFore.Color != ForeColor))
             {
+                if (m_brushFore != null) m_brushFore.Dispose();
                 m_brushFore = new SolidBrush(ForeColor);
             }
 

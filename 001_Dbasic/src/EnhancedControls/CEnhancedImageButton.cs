@@ -45,13 +45,17 @@ namespace Dbasic.EnhancedControls
                         MyBitmap = new Bitmap(MyBitmap);
                 }
                 g.DrawImage(MyBitmap, dest, 0, 0, MyBitmap.Width, MyBitmap.Height, GraphicsUnit.Pixel, attr);
+                attr.Dispose();
             }
             if (Text.Length > 0)
             {
-                StringFormat sf = new StringFormat();
-                sf.Alignment = StringAlignment.Center;
-                sf.LineAlignment = StringAlignment.Center;
-                g.DrawString(Text, Font, new SolidBrush(ForeColor), ClientRectangle, sf);
+                using (StringFormat sf = new StringFormat())
+                using (SolidBrush brush = new SolidBrush(ForeColor))
+                {
+                    sf.Alignment = StringAlignment.Center;
+                    sf.LineAlignment = StringAlignment.Center;
+                    g.DrawString(Text, Font, brush, ClientRectangle, sf);
+                }
             }
         }
     }

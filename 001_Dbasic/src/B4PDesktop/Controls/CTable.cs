@@ -146,8 +146,6 @@ namespace Dbasic.Controls
 							if (dt.Columns[i].DataType==Type.GetType("System.Double")) {
 								vals[i]=0.0;
 							} else {
-								rr=CRunner.RunCode(place, true,true, ref locals);
-								place=rr.place;
 								vals[i]="";
 							}
 							i++;
@@ -255,11 +253,14 @@ namespace Dbasic.Controls
 						place=rr.place;	
 						place.WordI++;
 						XmlWriter writer = new XmlTextWriter(Path.Combine(CRunner.b4pDir, rr.vString), Encoding.UTF8);
-						ds.WriteXml(writer, XmlWriteMode.WriteSchema);
-						ds.Tables.Clear();
-						dt.DefaultView.Sort=sort;
-						dt.DefaultView.RowFilter=filter;
-						writer.Close();
+						try {
+							ds.WriteXml(writer, XmlWriteMode.WriteSchema);
+						} finally {
+							ds.Tables.Clear();
+							dt.DefaultView.Sort=sort;
+							dt.DefaultView.RowFilter=filter;
+							writer.Close();
+						}
 						gridTable.DataSource=dt.DefaultView;
 						dt.AcceptChanges();
 						return new MethodReturn(place);
@@ -269,9 +270,13 @@ namespace Dbasic.Controls
 						place.WordI++;
 						XmlTextReader reader = new XmlTextReader(Path.Combine(CRunner.b4pDir, rr.vString));
 						reader.XmlResolver=null;
-						gridTable.TableStyles[0].GridColumnStyles.Clear();
 						DataSet tempDataSet = new DataSet("temp");
-						tempDataSet.ReadXml(reader, XmlReadMode.ReadSchema);
+						try {
+							tempDataSet.ReadXml(reader, XmlReadMode.ReadSchema);
+						} finally {
+							reader.Close();
+						}
+						gridTable.TableStyles[0].GridColumnStyles.Clear();
 						foreach(DataColumn dc in tempDataSet.Tables[0].Columns) {
 							gridTable.TableStyles[0].GridColumnStyles.Add(NewColumnStyle(dc.ColumnName));
 						}
@@ -281,7 +286,6 @@ namespace Dbasic.Controls
 						dt.Locale=CRunner.cul;
 						tempDataSet.Tables.Clear();
 						tempDataSet=null;
-						reader.Close();
 						return new MethodReturn(place);
 					case 15: // saveCSV
 						rr=CRunner.RunCode(place, true,true, ref locals);
@@ -491,7 +495,7 @@ namespace Dbasic.Controls
 								if (data[x+1]!='"') break;// break in quote found (x+1)
 								x=data.IndexOf("\"", x+2);
 							}
-							aList.Add(data.Substring(pos+1, x-pos-1));
+							aList.Add(data.Substring(pos+1, x-pos-1).Replace("\"\"", "\""));
 							pos=x+2;
 							if (data[x+1]=='\r') {
 								pos++;
@@ -652,7 +656,7 @@ namespace Dbasic.Controls
             newControl.Font=new Font(newControl.Font.Name, textSize, newControl.Font.Style);
             
             CRunner.htControls.Add(newControl.name,new WrapControl(newControl, this));
-            Control parentControl=(Control) ((WrapControl) CRunner.htControls[parent]).control;
+            Control parentControl=(Control) ((WrapControl) CRunner.htControls[parent.ToLower()]).control;
             parentControl.Controls.Add(newControl);
             AddEvents(newControl);
         }

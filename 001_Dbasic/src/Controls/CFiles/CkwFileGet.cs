@@ -25,8 +25,8 @@ namespace Dbasic.KeyWords.CFiles
                 var iNumberOfBytes = (int)returnValue.vDouble;
                 var tmpBytes = new byte[iNumberOfBytes];
                 fs.Seek(lngPosition, SeekOrigin.Begin);
-                fs.Read(tmpBytes, 0, tmpBytes.Length);
-                return new MethodReturn(place, CRunner.ae.GetString(tmpBytes, 0, tmpBytes.Length), 0);
+                int bytesRead = fs.Read(tmpBytes, 0, tmpBytes.Length);
+                return new MethodReturn(place, CRunner.ae.GetString(tmpBytes, 0, bytesRead), 0);
             }
             var buffer = new byte[8];
             fs.Seek(lngPosition, SeekOrigin.Begin);

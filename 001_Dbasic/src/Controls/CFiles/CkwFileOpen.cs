@@ -23,6 +23,7 @@ namespace Dbasic.KeyWords.CFiles
             Word codeWord = CRunner.nextWord(true, ref place);
             string ioCode = codeWord.Value;
             if (CRunner.b4pDir == "") CRunner.ThrowError("Source Code must be saved before using FileOpen.", place.LineI);
+            if (CRunner.htStreams.Contains(fileIO)) CRunner.ThrowError("Connection name is already open.", place.LineI);
             Encoding ae = Encoding.UTF8;
             switch (ioCode)
             {

@@ -199,7 +199,7 @@ namespace Dbasic.Controls
 
 			this.CRunner.htControls.Add(rdo.name, new WrapControl(rdo, this));
 
-			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
+			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
 			parentP.Controls.Add(rdo);
 
 			AddEvents(rdo);

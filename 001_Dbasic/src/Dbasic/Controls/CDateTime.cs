@@ -117,7 +117,7 @@ namespace Dbasic.Controls
 
             CRunner.htControls.Add(dt.name, new WrapControl(dt, this));
 
-            Control ctrlParent = (Control)((WrapControl)CRunner.htControls[ParentName]).control;
+            Control ctrlParent = (Control)((WrapControl)CRunner.htControls[ParentName.ToLower()]).control;
             ctrlParent.Controls.Add(dt);
 
             AddEvents(dt);

@@ -175,7 +175,7 @@ namespace Dbasic.Controls
 
 			this.CRunner.htControls.Add(btn.name, new WrapControl(btn, this));
 
-			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
+			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
 			parentP.Controls.Add(btn);
 
 			AddEvents(btn);

@@ -78,7 +78,9 @@ namespace Dbasic.Controls
 
 					place.WordI += 1;
 
+					combo.selectionEvent = false;
 					combo.Items.RemoveAt((int)ret.vDouble);
+					combo.selectionEvent = true;
 					return new MethodReturn(place);
 				}
 
@@ -92,7 +94,9 @@ namespace Dbasic.Controls
 
 					place.WordI += 1;
 
+					combo.selectionEvent = false;
 					combo.Items.Remove(ret.vString);
+					combo.selectionEvent = true;
 					return new MethodReturn(place);
 				}
 
@@ -248,6 +252,8 @@ namespace Dbasic.Controls
 		private void SelectedIndexChanged(object sender, EventArgs e) 
 		{
 			CEnhancedCombo txt = (CEnhancedCombo)sender;
+			if(!txt.selectionEvent)
+				return;
 		
 			Place p = (Place)this.CRunner.htSubs[txt.name + "_" + "selectionchanged"];
 			Line line = (Line)this.CRunner.lines[p.LineI];
@@ -255,7 +261,7 @@ namespace Dbasic.Controls
 			Hashtable vars = new Hashtable(2);
 			vars.Add("sender", txt.name);
 			vars.Add(((Word)line.words[2]).Value, txt.SelectedIndex.ToString(CRunner.cul));
-			vars.Add(((Word)line.words[3]).Value, txt.SelectedItem.ToString());
+			vars.Add(((Word)line.words[3]).Value, Convert.ToString(txt.SelectedItem));
 
 			this.CRunner.StartSub(p, vars);
 		}
@@ -307,7 +313,7 @@ namespace Dbasic.Controls
 
 			this.CRunner.htControls.Add(combo.name, new WrapControl(combo, this));
 
-			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
+			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
 			parentP.Controls.Add(combo);
 
 			AddEvents(combo);

@@ -249,7 +249,7 @@ namespace Dbasic.Controls
 
             CRunner.htControls.Add(img.name, new WrapControl(img, this));
 
-            Control con = (Control)((WrapControl)CRunner.htControls[parent]).control;
+            Control con = (Control)((WrapControl)CRunner.htControls[parent.ToLower()]).control;
 
             con.Controls.Add(img);
 

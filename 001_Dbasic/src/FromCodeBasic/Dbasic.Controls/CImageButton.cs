@@ -175,7 +175,7 @@ namespace Dbasic.Controls
 
             CRunner.htControls.Add(btn.name, new WrapControl(btn, this));
 
-            Control con = (Control)((WrapControl)CRunner.htControls[parent]).control;
+            Control con = (Control)((WrapControl)CRunner.htControls[parent.ToLower()]).control;
 
             con.Controls.Add(btn);
 

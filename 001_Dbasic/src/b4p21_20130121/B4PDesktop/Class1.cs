@@ -9,6 +9,7 @@ namespace B4PDesktop
 {
     class Class1
     {
+        [System.STAThread]
         static void Main(string[] args)
         {
             //load the B4P here and run

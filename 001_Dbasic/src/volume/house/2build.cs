@@ -128,7 +128,7 @@ namespace Dbasic.Controls
                         place = r.place;
                         place.WordI++;
                         int end = (int)r.vDouble;
-                        return new MethodReturn(place, arrayList.IndexOf(str, start, end).ToString(CRunner.cul), 0);
+                        return new MethodReturn(place, arrayList.IndexOf(str, start, end - start + 1).ToString(CRunner.cul), 0);
                     }
                     else
                     {

@@ -175,7 +175,7 @@ namespace Dbasic.Controls
 
             CRunner.htControls.Add(lbl.name, new WrapControl(lbl, this));
 
-            Control ctrlParent = (Control)((WrapControl)CRunner.htControls[ParentName]).control;
+            Control ctrlParent = (Control)((WrapControl)CRunner.htControls[ParentName.ToLower()]).control;
             ctrlParent.Controls.Add(lbl);
 
             AddEvents(lbl);

@@ -29,7 +29,7 @@ namespace Dbasic.KeyWords
 
             string args = rr.vString;
 
-            Process.Start(cmd, args);
+            Process.Start(cmd, args)?.Dispose();
 
             return new MethodReturn(place);
         }

@@ -214,7 +214,7 @@ namespace Dbasic.Controls
 			Hashtable args = new Hashtable();
 			args.Add("sender", listBox.name);
 			args.Add(((Word)((Line)this.CRunner.lines[place.LineI]).words[2]).Value, listBox.SelectedIndex.ToString(CRunner.cul));
-			args.Add(((Word)((Line)this.CRunner.lines[place.LineI]).words[3]).Value, listBox.SelectedItem.ToString());
+			args.Add(((Word)((Line)this.CRunner.lines[place.LineI]).words[3]).Value, Convert.ToString(listBox.SelectedItem));
 			this.CRunner.StartSub(place, args);	
 		}
 				
@@ -297,7 +297,7 @@ namespace Dbasic.Controls
 				listBox.Items.Add(o);
 			
 			this.CRunner.htControls.Add(listBox.name, new WrapControl(listBox, this));
-			Control parentWrap = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
+			Control parentWrap = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
 			parentWrap.Controls.Add( listBox );
 
 			this.AddEvents(listBox);

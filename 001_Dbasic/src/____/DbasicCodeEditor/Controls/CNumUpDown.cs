@@ -125,7 +125,7 @@ namespace Dbasic.Controls
 			num.Visible = visible;
 			
 			this.CRunner.htControls.Add(num.name, new WrapControl(num, this));
-			Control parentWrap = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
+			Control parentWrap = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
 			parentWrap.Controls.Add( num );
 
 			this.AddEvents(num);

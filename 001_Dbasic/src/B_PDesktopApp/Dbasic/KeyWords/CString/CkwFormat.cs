@@ -19,9 +19,9 @@ namespace Dbasic.KeyWords.CString
             place.WordI++;
             rr = this.CRunner.RunCode(place, true, true, ref locals);
             place = rr.place;
-            string format = rr.vString.ToLower();
+            string format = rr.vString;
             place.WordI++;
-            if (format.ToLower()[0] == 'd')
+            if (format.ToLower().StartsWith("d"))
             {
                 return new MethodReturn(place, ((int)number).ToString(format, CRunner.cul), 0);
             }

@@ -16,7 +16,7 @@ namespace Dbasic.KeyWords.CString
             RunReturn rr = this.CRunner.RunCode(place,true,true,ref locals);
             place = rr.place;
             place.WordI++;
-            return new MethodReturn(place, char.IsDigit(rr.vString[0]).ToString(CRunner.cul).ToLower(),0);
+            return new MethodReturn(place, (rr.vString.Length > 0 && char.IsDigit(rr.vString[0])).ToString(CRunner.cul).ToLower(),0);
         }
     }
 }

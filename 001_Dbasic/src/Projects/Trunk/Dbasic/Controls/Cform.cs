@@ -52,7 +52,7 @@ namespace Dbasic.Controls
                 case "color":
                     if(assign){
                         control.BackColor=CRunner.GetColor(ref place,ref locals);
-                        control.graphics.FillRectangle(new SolidBrush(control.BackColor),0,0,control.Width,control.Height);
+                        using(SolidBrush brush=new SolidBrush(control.BackColor)) control.graphics.FillRectangle(brush,0,0,control.Width,control.Height);
                         control.Refresh();
                         return new MethodReturn(place);
                     }
@@ -62,7 +62,7 @@ namespace Dbasic.Controls
                         rr=CRunner.RunCode(place,true,true,ref locals);
                         place=rr.place;
                         if(rr.vString.Length==0){
-                            control.graphics.FillRectangle(new SolidBrush(control.BackColor),0,0,control.Width,control.Height);
+                            using(SolidBrush brush=new SolidBrush(control.BackColor)) control.graphics.FillRectangle(brush,0,0,control.Width,control.Height);
                         }else{
                             LoadPicture(control,CRunner.BitmapFromString(rr.vString));
                         }
@@ -95,7 +95,7 @@ namespace Dbasic.Controls
                     rr=CRunner.RunCode(place,true,true,ref locals);
                     place=rr.place;
                     if(rr.vString.Length==0){
-                        control.graphics.FillRectangle(new SolidBrush(control.BackColor),0,0,control.Width,control.Height);
+                        using(SolidBrush brush=new SolidBrush(control.BackColor)) control.graphics.FillRectangle(brush,0,0,control.Width,control.Height);
                     }else{
                         LoadPicture(control,CRunner.BitmapFromString(rr.vString));
                     }
@@ -199,20 +199,22 @@ namespace Dbasic.Controls
                 v1=CRunner.nextWord(true,ref place);
                 switch(v1.Value.ToLower()){
                     case "b":
+                        using(Pen pen=new Pen(c))
                         g.DrawRectangle(
-                            new Pen(c),
+                            pen,
                             ar
                         );
                         break;
                     case "bf":
+                        using(SolidBrush brush=new SolidBrush(c))
                         g.FillRectangle(
-                            new SolidBrush(c),
+                            brush,
                             ar
                         );
                         break;
                 }
             }else{
-                g.DrawLine(new Pen(c),x1,y1,x2,y2);
+                using(Pen pen=new Pen(c)) g.DrawLine(pen,x1,y1,x2,y2);
             }
             ar.Height+=1;
             ar.Width +=1;
@@ -395,15 +397,17 @@ namespace Dbasic.Controls
             if(CRunner.nextWord(true,ref place).Value==","){
                 v=CRunner.nextWord(true,ref place);
                 if(v.Value.ToLower()=="f"){
+                    using(SolidBrush brush=new SolidBrush(c))
                     g.FillEllipse(
-                        new SolidBrush(c),
+                        brush,
                         x-r,y-r,2*r,2*r
                     );
                 }
                 place.WordI+=1;
             }else{
+                using(Pen pen=new Pen(c))
                 g.DrawEllipse(
-                    new Pen(c),
+                    pen,
                     x-r,y-r,2*r,2*r
                 );
             }
@@ -448,9 +452,11 @@ namespace Dbasic.Controls
             c=CRunner.GetColor(ref place,ref locals);
             ar=new Rectangle(Math.Min(x1,x2),Math.Min(y1,y2),
                              Math.Abs(x2-x1),Math.Abs(y2-y1));
+            using(Font font=new Font(form.Font.Name,(float)size,form.Font.Style))
+            using(SolidBrush brush=new SolidBrush(c))
             g.DrawString(str,
-                        new Font(form.Font.Name,(float)size,form.Font.Style),
-                        new SolidBrush(c),
+                        font,
+                        brush,
                         (RectangleF)ar
                         );
             ar.Height+=1;
