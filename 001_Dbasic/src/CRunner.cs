@@ -1296,15 +1296,15 @@ namespace Dbasic
 						foreach (EventInfo eInfo in t.GetEvents(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
 						{
 							s = "event";
-							classInfo.htEvents.Add(eInfo.Name.ToLower(cul), eInfo);
+							classInfo.htEvents[eInfo.Name.ToLower(cul)] = eInfo;
 						}
 						foreach (FieldInfo fInfo in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
 						{
 							s = "field";
-							classInfo.htFields.Add(fInfo.Name.ToLower(cul), fInfo);
+							classInfo.htFields[fInfo.Name.ToLower(cul)] = fInfo;
 						}
 						s = "classinfo";
-						htClassInfo.Add(t.Name.ToLower(cul), classInfo);
+						htClassInfo[t.Name.ToLower(cul)] = classInfo;
 					}
 				}
 			}

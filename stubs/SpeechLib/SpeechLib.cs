@@ -21,7 +21,8 @@ namespace SpeechLib
   public enum SpeechVoiceSpeakFlags
   {
     SVSFDefault = 0,   // synchronous: returns when the text has been spoken
-    SVSFlagsAsync = 1  // asynchronous: queued, spoken on a background thread
+    SVSFlagsAsync = 1, // asynchronous: queued, spoken on a background thread
+    SVSFPurgeBeforeSpeak = 2  // the queued async speeches that have not started are dropped
   }
 
   public delegate void _ISpeechVoiceEvents_StartStreamEventHandler(int StreamNumber, object StreamPosition);
@@ -54,6 +55,7 @@ namespace SpeechLib
     private readonly object queueGate = new object();
     private Task queue = Task.FromResult(0);   // async Speaks run one after another
     private int streamNumber;
+    private int purged;   // queued async speeches up to this stream number are dropped
     private int volume = 100;
     private int rate;
 
@@ -110,8 +112,13 @@ namespace SpeechLib
       lock (queueGate)
       {
         stream = ++streamNumber;
+        if ((Flags & SpeechVoiceSpeakFlags.SVSFPurgeBeforeSpeak) != 0)
+        {
+          purged = stream - 1;
+          if (Text.Length == 0) return stream;   // a purge alone says nothing
+        }
         if ((Flags & SpeechVoiceSpeakFlags.SVSFlagsAsync) != 0)
-          queue = queue.ContinueWith(t => Work(stream, Text, args, file), TaskContinuationOptions.LongRunning);
+          queue = queue.ContinueWith(t => { if (stream > purged) Work(stream, Text, args, file); }, TaskContinuationOptions.LongRunning);
       }
       // A synchronous Speak does not wait for queued async ones: Dbasic runs the program
       // on its UI thread and hands events from other threads to it with Control.Invoke,

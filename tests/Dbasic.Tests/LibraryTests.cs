@@ -14,11 +14,16 @@ namespace Dbasic.Tests
     public class LibraryTests
     {
         // The program's own library for what SpeechLibDesktop lacks: constructor arguments, fields,
-        // control and ArrayList arguments. Compiled into the program's folder as Tally.dll.
+        // control and ArrayList arguments, events raised on threads of its own, and two classes of one
+        // short name. Compiled into the program's folder as Tally.dll.
         const string TallySource = @"
 using System; using System.Collections; using System.Windows.Forms;
+namespace Parts { public class Part { } }
+namespace Spares { public class Part { } }
 public class Tally : IDisposable
 {
+    public event EventHandler Done;
+    public void Start() { new System.Threading.Thread(() => { try { Done(new object[] { this, ""Done"" }, null); } catch { } }).Start(); }
     public int Total;
     public string Owner = """";
     Control shown;
@@ -62,6 +67,11 @@ object t1:Tally
 #   AddObject(""t2"", ""Tally"") : t2.New1
 > K:addobject G:( T[imm]:t2 G:, T[imm]:Tally G:)
 > C:t2 G:. P:new1
+#   t1.Start : t2.Start : Sleep(300) : DoEvents   (both raise Done on their threads while the program sleeps)
+> C:t1 G:. P:start
+> C:t2 G:. P:start
+> K:sleep G:( N[imm]:300 G:)
+> K:doevents
 #   t2.Total = t1.Add(5)
 > C[asg]:t2 G:. P:total G:= C:t1 G:. P:add G:( N[imm]:5 G:)
 #   sum = t2.Total + t1.Total
@@ -83,10 +93,18 @@ object t1:Tally
 #   t2.Dispose
 > C:t2 G:. P:dispose
 > G:""end sub""
+# Sub t1_Done: done = done & Sender   (and t2_Done)
+> G:sub V:t1_done
+> V[asg,glob]:done G:= V[glob]:done O:& K:sender
+> G:""end sub""
+> G:sub V:t2_done
+> V[asg,glob]:done G:= V[glob]:done O:& K:sender
+> G:""end sub""
 ";
             using (Program p = WithTally())
             {
-                p.Start(listing);
+                Assert.Null(Program.Answer("Yes", () => Program.Answer("OK", () => p.Start(listing)))); // no box, of any kind
+                Assert.Contains(p.Global("done"), new[] { "t1t2", "t2t1" });
                 Assert.Equal("30", p.Global("sum"));
                 Assert.Equal("Ann", p.Global("owner"));
                 Assert.Equal("5", p.Global("scaled"));
@@ -160,6 +178,7 @@ object t1:Tally
         const string Speech = @"
 library SpeechLibDesktop.dll
 object speech:SpeechLibDesktop
+object mute:SpeechLibDesktop
 design form s:form1 s:Speech s:"""" c:#FFFFFF
 # Sub App_Start
 > G:sub V:app_start
@@ -198,6 +217,13 @@ design form s:form1 s:Speech s:"""" c:#FFFFFF
 > G:sub V:speech_endedspeaking
 > V[asg,glob]:log G:= V[glob]:log O:& T:E
 > G:""end sub""
+# Sub Quiet: mute.New1 : mute.SayAsync(""One."") : mute.SayAsync(""Two."") : mute.Dispose   (mute has no event subs)
+> G:sub V:quiet
+> C:mute G:. P:new1
+> C[asg]:mute G:. P:sayasync G:( T[imm]:One. G:)
+> C[asg]:mute G:. P:sayasync G:( T[imm]:Two. G:)
+> C:mute G:. P:dispose
+> G:""end sub""
 ";
 
         // Starts the listing with SpeechLibDesktop and the SpeechLib stand-in in the program's folder and runs
@@ -221,7 +247,16 @@ design form s:form1 s:Speech s:"""" c:#FFFFFF
             using (Program p = new Program())
             {
                 string wavDir = Path.Combine(p.dir, "wav");
-                StartWithSpeech(p, Speech, () => Program.Pump(() => p.Global("log").EndsWith("|Sww.www.E") && Wavs(wavDir).Length == 3, 30000));
+                string[] wavs = null;
+                StartWithSpeech(p, Speech, () =>
+                {
+                    Program.Pump(() => p.Global("log").EndsWith("|Sww.www.E") && Wavs(wavDir).Length == 3, 30000);
+                    wavs = Wavs(wavDir);
+                    // Dispose drops the queued speech: at most the speech already begun is written
+                    Assert.Null(RunSub(p, "quiet"));
+                    Program.Pump(() => false, 2000);
+                    Assert.InRange(Wavs(wavDir).Length, 3, 4);
+                });
 
                 Assert.Equal("Sww.www.ESww.www.E|Sww.www.E", p.Global("log"));
                 Process es = Process.Start(new ProcessStartInfo("espeak-ng", "--voices") { UseShellExecute = false, RedirectStandardOutput = true });
@@ -229,7 +264,6 @@ design form s:form1 s:Speech s:"""" c:#FFFFFF
                 es.WaitForExit();
                 Assert.Equal(espeakVoices.ToString(), p.Global("voices"));
                 Assert.Equal("1.1", p.Global("version"));
-                string[] wavs = Wavs(wavDir);
                 Assert.Equal(3, wavs.Length);
                 long[] sizes = wavs.Select(f => new FileInfo(f).Length).ToArray();
                 // Volume 25 instead of 100: the same sound, a quarter as loud; SpeechRate 10: faster, so shorter

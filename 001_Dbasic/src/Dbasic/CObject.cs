@@ -28,7 +28,7 @@ namespace Dbasic.Controls
 			place.WordI++;
 			RunReturn rr;
 			string action = CRunner.nextWord(true,ref place).Value;
-			if(o==null && action.Substring(0,3) != "new")
+			if(o==null && !action.StartsWith("new"))
 			{
 				CRunner.ThrowError("Object must first be created using New method.",place.LineI);
 			}
@@ -264,12 +264,10 @@ namespace Dbasic.Controls
 			}
 		}
 			
-		private object eventObject = null;
 		private System.EventHandler doMethod;
 		private void HandleEvents2(object sender,System.EventArgs e)
 		{
-			object[] o = (object[]) eventObject;
-			eventObject = null;
+			object[] o = (object[]) sender;
 			string name = (string) htObjectsNames[o[0]];
 			Place p = (Place) CRunner.htSubs[name + "_" + ((string) o[1]).ToLower(CRunner.cul)];
 			Hashtable mapForRunMethod = new Hashtable();
@@ -281,8 +279,7 @@ namespace Dbasic.Controls
 		{
 			if(CRunner.tdRunning != System.Threading.Thread.CurrentThread)
 			{
-				eventObject = sender;
-				((System.Windows.Forms.Control)CRunner.mainForm).Invoke(doMethod);
+				((System.Windows.Forms.Control)CRunner.mainForm).Invoke(doMethod,new object[]{sender,e});
 				return;
 			}
 			object[] o = (object[]) sender;

@@ -7,7 +7,6 @@ namespace SpeechLibDesktop{
 
   public class SpeechLibDesktop:IDisposable
   {
-    object[] eventObject;
     private SpVoice vox;
     private int iSpeechRate;
     private int iVoice;
@@ -26,9 +25,6 @@ namespace SpeechLibDesktop{
       iSpeechRate = vox.Rate;
       iVoice = 0;
       iVoices = vox.GetVoices("","").Count;
-
-      eventObject = new object[2];
-      eventObject[0] = this;
 
       vox.StartStream += new _ISpeechVoiceEvents_StartStreamEventHandler(StartedEvent);
       vox.EndStream += new _ISpeechVoiceEvents_EndStreamEventHandler(EndedEvent);
@@ -165,9 +161,8 @@ namespace SpeechLibDesktop{
     {
       if(startedSpeakingHandler != null)
 	  {
-	    eventObject[1] = "StartedSpeaking";
 	    
-	    startedSpeakingHandler(eventObject, null);
+	    startedSpeakingHandler(new object[] { this, "StartedSpeaking" }, null);
 	  }
     }
 	  
@@ -177,9 +172,8 @@ namespace SpeechLibDesktop{
     {
       if(endedSpeakingHandler != null)
 	  {
-	    eventObject[1] = "EndedSpeaking";
 	    
-	    endedSpeakingHandler(eventObject, null);
+	    endedSpeakingHandler(new object[] { this, "EndedSpeaking" }, null);
 	  }
     }	  	  
 	  
@@ -189,8 +183,7 @@ namespace SpeechLibDesktop{
     {
       if(endedSentenceHandler != null)
 	  {
-	    eventObject[1] = "EndedSentence";	    
-	    endedSentenceHandler(eventObject, null);
+	    endedSentenceHandler(new object[] { this, "EndedSentence" }, null);
 	  }
     }	  	  	  
 	  
@@ -200,8 +193,7 @@ namespace SpeechLibDesktop{
     {
       if(endedWordHandler != null)
 	  {
-	    eventObject[1] = "EndedWord";	    
-	    endedWordHandler(eventObject, null);
+	    endedWordHandler(new object[] { this, "EndedWord" }, null);
 	  }
     }	  	  	  
 
@@ -243,6 +235,11 @@ namespace SpeechLibDesktop{
 
     public void Dispose()
     {
+		vox.StartStream -= new _ISpeechVoiceEvents_StartStreamEventHandler(StartedEvent);
+		vox.EndStream -= new _ISpeechVoiceEvents_EndStreamEventHandler(EndedEvent);
+		vox.Sentence -= new _ISpeechVoiceEvents_SentenceEventHandler(SentenceEvent);
+		vox.Word -= new _ISpeechVoiceEvents_WordEventHandler(WordEvent);
+		vox.Speak("", SpeechVoiceSpeakFlags.SVSFlagsAsync | SpeechVoiceSpeakFlags.SVSFPurgeBeforeSpeak); //drops the queued async speech
 		vox = null;
 	}   
   }
