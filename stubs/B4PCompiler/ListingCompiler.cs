@@ -1,5 +1,5 @@
 // B4PCompiler: a plain stand-in for the Basic4ppc IDE's compile step. It writes the compiled program that
-// CBuildDesigner.OpenCompiled3 (001_Dbasic/src/volume/house/2build.cs) reads, from a listing of words.
+// CBuildDesigner.OpenCompiled3 (001_Dbasic/src/Dbasic/CBuildDesigner.cs) reads, from a listing of words.
 // It does NOT parse Basic: every word, flag, level and goto record is written out in the listing.
 //
 // Listing format (UTF-8, one directive per line; blank lines and lines starting with # are ignored; a # inside

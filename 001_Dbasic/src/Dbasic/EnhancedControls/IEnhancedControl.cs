@@ -1,0 +1,7 @@
+namespace Dbasic.EnhancedControls
+{
+    public interface IEnhancedControl
+    {
+        string propName { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace Dbasic
+{
+    public interface IImage
+    {
+        Bitmap ReturnImage { get; }
+    }
+}
