@@ -33,28 +33,28 @@ namespace Dbasic
                 CRunner.screenY = br.ReadInt32();
                 int i;
                 Place place;
-                string labling;
-                int sizeOfHt = br.ReadInt32();
-                for (i = 0; i < sizeOfHt; i++)
+                string name;
+                int count = br.ReadInt32();
+                for (i = 0; i < count; i++)
                 {
-                    labling = br.ReadString();
+                    name = br.ReadString();
                     place.LineI = br.ReadInt32();
                     place.WordI = br.ReadInt32();
-                    CRunner.htLabels.Add(labling, place);
+                    CRunner.htLabels.Add(name, place);
                 }
-                sizeOfHt = br.ReadInt32();
-                for (i = 0; i < sizeOfHt; i++)
+                count = br.ReadInt32();
+                for (i = 0; i < count; i++)
                 {
-                    labling = br.ReadString();
+                    name = br.ReadString();
                     place.LineI = br.ReadInt32();
                     place.WordI = br.ReadInt32();
-                    CRunner.htSubs.Add(labling, place);
+                    CRunner.htSubs.Add(name, place);
                 }
                 int LineNumber;
                 Line line;
                 Word word = new Word();
-                sizeOfHt = br.ReadInt32();
-                for (i = 0; i < sizeOfHt; i++)
+                count = br.ReadInt32();
+                for (i = 0; i < count; i++)
                 {
                     LineNumber = br.ReadInt32();
                     line = new Line();
@@ -79,9 +79,9 @@ namespace Dbasic
                     }
                     CRunner.lines.Add(line);
                 }
-                long designMode = br.ReadInt64();
+                long designLength = br.ReadInt64();
                 designPosition = br.BaseStream.Position;
-                br.BaseStream.Seek(designMode - 8, SeekOrigin.Current);
+                br.BaseStream.Seek(designLength - 8, SeekOrigin.Current);
 
                 DecompileAlGotoWords();
                 CRunner.objectsText = br.ReadString();
@@ -92,8 +92,8 @@ namespace Dbasic
                 {
                     CRunner.alAssembly.Add(br.ReadString());
                 }
-                int Icon = br.ReadByte();
-                if (Icon == 1)
+                int hasIcon = br.ReadByte();
+                if (hasIcon == 1)
                 {
                     long streamLength = br.ReadInt64();
                     byte[] streamBuffer = new byte[streamLength];
@@ -142,7 +142,7 @@ namespace Dbasic
         }
         public void BuildDesigner()
         {
-            br.BaseStream.Seek(designPosition, 0);
+            br.BaseStream.Seek(designPosition, SeekOrigin.Begin);
             int code = br.ReadInt32();
             while (code != 999)
             {

@@ -15,10 +15,10 @@ namespace Dbasic.Controls
             ArrayList arrayList = (ArrayList)wrap.control;
             place.WordI++;
             Word word = CRunner.nextWord(STRING, ref place);
-            string subName = word.Value;
+            string key = word.Value;
             if (assign) place.WordI++;
 
-            switch (subName)
+            switch (key)
             {
                 case "add":
                     word = CRunner.GetWord(place.LineI, place.WordI);
