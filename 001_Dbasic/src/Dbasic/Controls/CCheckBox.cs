@@ -110,46 +110,46 @@ namespace Dbasic.Controls
 			RunReturn textRet = this.CRunner.RunCode(place, true, true, ref locals);
 			place = textRet.place;
 			string text = textRet.vString;
-			Color color = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(212)), ((System.Byte)(208)), ((System.Byte)(200)));
+			Color color = System.Drawing.Color.FromArgb(255, 212, 208, 200);
 			Color textColor = Color.Black;
 
 			place.WordI += 1;
-			CEnhancedCheckBox rdo = new CEnhancedCheckBox();
-			this.CRunner.htControls.Add(name, new WrapControl(rdo, this));
+			CEnhancedCheckBox chk = new CEnhancedCheckBox();
+			this.CRunner.htControls.Add(name, new WrapControl(chk, this));
 			
-			rdo.name = name;
-			rdo.Left = x;
-			rdo.Top = y;
-			rdo.Height = height;
-			rdo.Width = width;
-			rdo.Text = text;			
-			rdo.BackColor = color;
-			rdo.ForeColor = textColor;
+			chk.name = name;
+			chk.Left = x;
+			chk.Top = y;
+			chk.Height = height;
+			chk.Width = width;
+			chk.Text = text;			
+			chk.BackColor = color;
+			chk.ForeColor = textColor;
 
-			rdo.Visible = true;
+			chk.Visible = true;
 			
 			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
-			parentP.Controls.Add(rdo);
+			parentP.Controls.Add(chk);
 
-			AddEvents(rdo);
+			AddEvents(chk);
 
 			return new MethodReturn(place);
 		}
 		
-		private void AddEvents(CEnhancedCheckBox rdo)
+		private void AddEvents(CEnhancedCheckBox chk)
 		{
-			if(this.CRunner.htSubs.Contains(rdo.name + "_click")) rdo.Click += new EventHandler(Click);
+			if(this.CRunner.htSubs.Contains(chk.name + "_click")) chk.Click += new EventHandler(Click);
 		}
 		
 		public override void AddRunTimeEvent(object sender, string eventName)
 		{
-			CEnhancedCheckBox rdo = (CEnhancedCheckBox)sender;
+			CEnhancedCheckBox chk = (CEnhancedCheckBox)sender;
 		
 			switch(eventName)
 			{
 				case "click":
 				{
-					rdo.Click  += new EventHandler(Click);
+					chk.Click  += new EventHandler(Click);
 					break;
 				}
 			}
@@ -157,12 +157,12 @@ namespace Dbasic.Controls
 
 		private void Click(object sender,System.EventArgs e) 
 		{
-			CEnhancedCheckBox rdo = (CEnhancedCheckBox)sender;
-			Control c = rdo;
+			CEnhancedCheckBox chk = (CEnhancedCheckBox)sender;
+			Control c = chk;
 
-			if(rdo.Parent is Form) 
+			if(chk.Parent is Form) 
 			{
-				if(((CEnhancedForm)(rdo.Parent)).activeState == false) return;
+				if(((CEnhancedForm)(chk.Parent)).activeState == false) return;
 			}
 			else
 			{
@@ -170,39 +170,39 @@ namespace Dbasic.Controls
 				if(((CEnhancedForm)c.Parent).activeState == false) return; 
 			}
 
-			Place p = (Place)this.CRunner.htSubs[rdo.name + "_" + "click"];
+			Place p = (Place)this.CRunner.htSubs[chk.name + "_" + "click"];
 				
 			Hashtable vars = new Hashtable(2);
-			vars.Add("sender", rdo.name);
+			vars.Add("sender", chk.name);
 
 			this.CRunner.StartSub(p, vars);
 		}
 		
 		public void ShortAdd(string s)
 		{
-			CEnhancedCheckBox rdo = new CEnhancedCheckBox();
+			CEnhancedCheckBox chk = new CEnhancedCheckBox();
 
 			CBuildDesigner.CheckBoxGetProperties(s, out string parent, out string name, out int x, out int y, out int width, out int height, out string text, out Color color, out Color textColor, out bool enabled, out bool visible, out bool check, out float fontSize);
 
-			rdo.name = name.ToLower();
-			rdo.Left = x;
-			rdo.Top = y;
-			rdo.Width = width;
-			rdo.Height = height;
-			rdo.Text = text;
-			rdo.BackColor = color;
-			rdo.ForeColor = textColor;
-			rdo.Enabled = enabled;
-			rdo.Visible = visible;
-			rdo.Checked = check;
-			rdo.Font = new Font(rdo.Font.Name, fontSize, rdo.Font.Style);
+			chk.name = name.ToLower();
+			chk.Left = x;
+			chk.Top = y;
+			chk.Width = width;
+			chk.Height = height;
+			chk.Text = text;
+			chk.BackColor = color;
+			chk.ForeColor = textColor;
+			chk.Enabled = enabled;
+			chk.Visible = visible;
+			chk.Checked = check;
+			chk.Font = new Font(chk.Font.Name, fontSize, chk.Font.Style);
 
-			this.CRunner.htControls.Add(rdo.name, new WrapControl(rdo, this));
+			this.CRunner.htControls.Add(chk.name, new WrapControl(chk, this));
 
 			Control parentP = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
-			parentP.Controls.Add(rdo);
+			parentP.Controls.Add(chk);
 
-			AddEvents(rdo);
+			AddEvents(chk);
 		}
 	}
 }

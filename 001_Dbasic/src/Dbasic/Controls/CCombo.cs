@@ -218,32 +218,32 @@ namespace Dbasic.Controls
 			return new MethodReturn(place);
 		}
 
-		private void AddEvents(CEnhancedCombo txt)
+		private void AddEvents(CEnhancedCombo combo)
 		{
-			if(this.CRunner.htSubs.Contains(txt.name + "_" + "selectionchanged")) txt.SelectedIndexChanged += new EventHandler(this.SelectedIndexChanged);
-			if(this.CRunner.htSubs.Contains(txt.name + "_" + "gotfocus")) txt.GotFocus += new EventHandler(this.GotFocus);
-			if(this.CRunner.htSubs.Contains(txt.name + "_" + "lostfocus")) txt.LostFocus += new EventHandler(this.LostFocus);
+			if(this.CRunner.htSubs.Contains(combo.name + "_" + "selectionchanged")) combo.SelectedIndexChanged += new EventHandler(this.SelectedIndexChanged);
+			if(this.CRunner.htSubs.Contains(combo.name + "_" + "gotfocus")) combo.GotFocus += new EventHandler(this.GotFocus);
+			if(this.CRunner.htSubs.Contains(combo.name + "_" + "lostfocus")) combo.LostFocus += new EventHandler(this.LostFocus);
 		}
 		
 		public override void AddRunTimeEvent(object sender, string eventName)
 		{
-			CEnhancedCombo txt = (CEnhancedCombo)sender;
+			CEnhancedCombo combo = (CEnhancedCombo)sender;
 		
 			switch(eventName)
 			{
 				case "selectionchanged":
 				{
-					txt.SelectedIndexChanged += new EventHandler(this.SelectedIndexChanged);
+					combo.SelectedIndexChanged += new EventHandler(this.SelectedIndexChanged);
 					break;
 				}
 				case "gotfocus":
 				{
-					txt.GotFocus  += new EventHandler(this.GotFocus);
+					combo.GotFocus  += new EventHandler(this.GotFocus);
 					break;
 				}
 				case "lostfocus":
 				{
-					txt.LostFocus += new EventHandler(this.LostFocus);
+					combo.LostFocus += new EventHandler(this.LostFocus);
 					break;
 				}
 			}
@@ -251,41 +251,41 @@ namespace Dbasic.Controls
 		
 		private void SelectedIndexChanged(object sender, EventArgs e) 
 		{
-			CEnhancedCombo txt = (CEnhancedCombo)sender;
-			if(!txt.selectionEvent)
+			CEnhancedCombo combo = (CEnhancedCombo)sender;
+			if(!combo.selectionEvent)
 				return;
 		
-			Place p = (Place)this.CRunner.htSubs[txt.name + "_" + "selectionchanged"];
+			Place p = (Place)this.CRunner.htSubs[combo.name + "_" + "selectionchanged"];
 			Line line = (Line)this.CRunner.lines[p.LineI];
 
 			Hashtable vars = new Hashtable(2);
-			vars.Add("sender", txt.name);
-			vars.Add(((Word)line.words[2]).Value, txt.SelectedIndex.ToString(CRunner.cul));
-			vars.Add(((Word)line.words[3]).Value, Convert.ToString(txt.SelectedItem));
+			vars.Add("sender", combo.name);
+			vars.Add(((Word)line.words[2]).Value, combo.SelectedIndex.ToString(CRunner.cul));
+			vars.Add(((Word)line.words[3]).Value, Convert.ToString(combo.SelectedItem));
 
 			this.CRunner.StartSub(p, vars);
 		}
 
 		private void GotFocus(object sender, EventArgs e)
 		{
-			CEnhancedCombo txt = (CEnhancedCombo)sender;
+			CEnhancedCombo combo = (CEnhancedCombo)sender;
 		
-			Place p = (Place)this.CRunner.htSubs[txt.name + "_" + "gotfocus"];
+			Place p = (Place)this.CRunner.htSubs[combo.name + "_" + "gotfocus"];
 				
 			Hashtable vars = new Hashtable(2);
-			vars.Add("sender", txt.name);
+			vars.Add("sender", combo.name);
 
 			this.CRunner.StartSub(p, vars);
 		}
 
 		private void LostFocus(object sender, EventArgs e)
 		{
-			CEnhancedCombo txt = (CEnhancedCombo)sender;
+			CEnhancedCombo combo = (CEnhancedCombo)sender;
 		
-			Place p = (Place)this.CRunner.htSubs[txt.name + "_" + "lostfocus"];
+			Place p = (Place)this.CRunner.htSubs[combo.name + "_" + "lostfocus"];
 				
 			Hashtable vars = new Hashtable(2);
-			vars.Add("sender", txt.name);
+			vars.Add("sender", combo.name);
 
 			this.CRunner.StartSub(p, vars);
 		}
@@ -308,8 +308,8 @@ namespace Dbasic.Controls
 			combo.Visible = visible;
 			combo.Font = new Font(combo.Font.Name, fontSize, combo.Font.Style);
 
-			foreach(string i in items)
-				combo.Items.Add(i);
+			foreach(string item in items)
+				combo.Items.Add(item);
 
 			this.CRunner.htControls.Add(combo.name, new WrapControl(combo, this));
 

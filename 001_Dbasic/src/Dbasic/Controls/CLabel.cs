@@ -35,7 +35,7 @@ namespace Dbasic.Controls
 
         public MethodReturn addLabel(Place place, ref Locals locals)
         {
-            Color cpfC = Color.Black;
+            Color foreColor = Color.Black;
 
             CEnhancedLabel lbl;
             RunReturn rr;
@@ -90,7 +90,7 @@ namespace Dbasic.Controls
             place = rr.place;
             text = rr.vString;
 
-            Color cpBColor = Color.FromArgb(212, 208, 200);
+            Color backColor = Color.FromArgb(212, 208, 200);
 
             place.WordI++;
 
@@ -102,8 +102,8 @@ namespace Dbasic.Controls
             lbl.Height = height;
             lbl.Width = width;
             lbl.Text = text;
-            lbl.BackColor = cpBColor;
-            lbl.ForeColor = cpfC;
+            lbl.BackColor = backColor;
+            lbl.ForeColor = foreColor;
             lbl.Visible = true;
 
             Control ctrlParent = (Control)((WrapControl)CRunner.htControls[ParentName]).control;
@@ -153,13 +153,13 @@ namespace Dbasic.Controls
             string text;
             string lblName;
 
-            Color cpBColor;
-            Color cpfC;
+            Color backColor;
+            Color foreColor;
             bool bEnabled;
             bool bVisible;
             float fontSize;
 
-            CBuildDesigner.LabelGetProperties(s, out ParentName, out lblName, out left, out top, out width, out height, out text, out cpBColor, out cpfC, out bEnabled, out bVisible, out fontSize);
+            CBuildDesigner.LabelGetProperties(s, out ParentName, out lblName, out left, out top, out width, out height, out text, out backColor, out foreColor, out bEnabled, out bVisible, out fontSize);
 
             lbl.name = lblName.ToLower();
             lbl.Left = left;
@@ -167,8 +167,8 @@ namespace Dbasic.Controls
             lbl.Width = width;
             lbl.Height = height;
             lbl.Text = text;
-            lbl.BackColor = cpBColor;
-            lbl.ForeColor = cpfC;
+            lbl.BackColor = backColor;
+            lbl.ForeColor = foreColor;
             lbl.Enabled = bEnabled;
             lbl.Visible = bVisible;
             lbl.Font = new Font(lbl.Font.Name, fontSize, lbl.Font.Style);

@@ -185,22 +185,22 @@ namespace Dbasic.Controls
 			listBox.ForeColor = fore;
 			listBox.Visible = true;
 
-			Control parentWrap = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
-			parentWrap.Controls.Add( listBox );
+			Control parentControl = (Control)((WrapControl)this.CRunner.htControls[parent]).control;
+			parentControl.Controls.Add( listBox );
 			
 			this.AddEvents(listBox);
 			return new MethodReturn(place);
 		}
 
 
-		private void AddEvents(CEnhancedListBox txt)
+		private void AddEvents(CEnhancedListBox listBox)
 		{
-			if(this.CRunner.htSubs.Contains(txt.name + "_selectionchanged"))
-				txt.SelectedIndexChanged +=new System.EventHandler(SelectedIndexChanged);
-			if(this.CRunner.htSubs.Contains(txt.name + "_gotfocus"))
-				txt.GotFocus +=new System.EventHandler(GotFocus);
-			if(this.CRunner.htSubs.Contains(txt.name + "_lostfocus"))
-				txt.LostFocus +=new System.EventHandler(LostFocus);
+			if(this.CRunner.htSubs.Contains(listBox.name + "_selectionchanged"))
+				listBox.SelectedIndexChanged +=new System.EventHandler(SelectedIndexChanged);
+			if(this.CRunner.htSubs.Contains(listBox.name + "_gotfocus"))
+				listBox.GotFocus +=new System.EventHandler(GotFocus);
+			if(this.CRunner.htSubs.Contains(listBox.name + "_lostfocus"))
+				listBox.LostFocus +=new System.EventHandler(LostFocus);
 		}
 
 		
@@ -234,9 +234,9 @@ namespace Dbasic.Controls
 		{ 
 			CEnhancedListBox listBox = (CEnhancedListBox)sender;
 			Place place = (Place)this.CRunner.htSubs[listBox.name + "_lostfocus"];
-			Hashtable args2 = new Hashtable();
-			args2.Add("sender", listBox.name);
-			this.CRunner.StartSub(place, args2);	
+			Hashtable args = new Hashtable();
+			args.Add("sender", listBox.name);
+			this.CRunner.StartSub(place, args);	
 		}
 		
 		
@@ -297,8 +297,8 @@ namespace Dbasic.Controls
 				listBox.Items.Add(o);
 			
 			this.CRunner.htControls.Add(listBox.name, new WrapControl(listBox, this));
-			Control parentWrap = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
-			parentWrap.Controls.Add( listBox );
+			Control parentControl = (Control)((WrapControl)this.CRunner.htControls[parent.ToLower()]).control;
+			parentControl.Controls.Add( listBox );
 
 			this.AddEvents(listBox);
 

@@ -16,7 +16,7 @@ namespace Dbasic.Controls
 		public Hashtable htObjectsNames;
 		public CObject(CRunner CRunner):base(CRunner)
 		{
-			doMethod = new System.EventHandler(HandleEvents2);
+			mainThreadHandler = new System.EventHandler(HandleEventsOnMainThread);
 		}
 
 		protected override MethodReturn Property(string name,Place place,bool assign,ref Locals locals)
@@ -68,8 +68,7 @@ namespace Dbasic.Controls
 						place.WordI++;
 					}
 				}
-				object ret = null;
-				ret = mi.Invoke(o,param);
+				object ret = mi.Invoke(o,param);
 				string r;
 				if(ret != null)
 				{
@@ -193,8 +192,7 @@ namespace Dbasic.Controls
 			else if(t==typeof(System.Collections.ArrayList))
 			{
 				rr = CRunner.RunCode(place,true,true,ref locals);
-				object o = ((WrapControl)CRunner.htControls[rr.vString.ToLower(CRunner.cul)]).control;
-				return o;
+				return ((WrapControl)CRunner.htControls[rr.vString.ToLower(CRunner.cul)]).control;
 			}			
 			else
 			{
@@ -234,7 +232,7 @@ namespace Dbasic.Controls
 				}
 				else if(t == typeof(System.Drawing.Color))
 				{
-					r = ((System.Drawing.Color)Convert.ChangeType(rt,typeof(System.Drawing.Color),CRunner.cul)).ToArgb().ToString(CRunner.cul);
+					r = ((System.Drawing.Color)rt).ToArgb().ToString(CRunner.cul);
 				}
 				else
 				{
@@ -264,8 +262,8 @@ namespace Dbasic.Controls
 			}
 		}
 			
-		private System.EventHandler doMethod;
-		private void HandleEvents2(object sender,System.EventArgs e)
+		private System.EventHandler mainThreadHandler;
+		private void HandleEventsOnMainThread(object sender,System.EventArgs e)
 		{
 			object[] o = (object[]) sender;
 			string name = (string) htObjectsNames[o[0]];
@@ -279,7 +277,7 @@ namespace Dbasic.Controls
 		{
 			if(CRunner.tdRunning != System.Threading.Thread.CurrentThread)
 			{
-				((System.Windows.Forms.Control)CRunner.mainForm).Invoke(doMethod,new object[]{sender,e});
+				CRunner.mainForm.Invoke(mainThreadHandler,new object[]{sender,e});
 				return;
 			}
 			object[] o = (object[]) sender;

@@ -62,10 +62,10 @@ namespace Dbasic.Controls
 
 		public void ShortAdd(string s)
 		{
-			CBuildDesigner.OpenDialogGetProperties(s,out string parentName, out string name, out int left, out int top, out string formFilter);
+			CBuildDesigner.OpenDialogGetProperties(s,out string parentName, out string name, out int left, out int top, out string filter);
 			CEnhancedOpenDialog EOpenDialog = new CEnhancedOpenDialog();
 			EOpenDialog.name = name.ToLower();
-			EOpenDialog.control.Filter = formFilter;
+			EOpenDialog.control.Filter = filter;
 			
             CRunner.htControls.Add(EOpenDialog.name, new WrapControl(EOpenDialog.control, this));
 		}

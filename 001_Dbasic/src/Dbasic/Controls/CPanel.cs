@@ -67,12 +67,12 @@ namespace Dbasic.Controls
 			
 			rr2 = CRunner.RunCode(place,false,true,ref locals);
 			place = rr2.place;
-			int toX = (int) rr2.vDouble;
+			int width = (int) rr2.vDouble;
 			place.WordI++;
 			
 			rr2 = CRunner.RunCode(place,false,true,ref locals);
 			place = rr2.place;
-			int toY = (int) rr2.vDouble;
+			int height = (int) rr2.vDouble;
 			place.WordI++;
 			
 			CEnhancedPanel newObject = new CEnhancedPanel();
@@ -80,12 +80,12 @@ namespace Dbasic.Controls
 			newObject.name = name;
 			newObject.Left = left;
 			newObject.Top = top;
-			newObject.Height = toY;
-			newObject.Width = toX;
+			newObject.Height = height;
+			newObject.Width = width;
 			newObject.BackColor = System.Drawing.Color.White;
 			newObject.Visible = true;
 			Control parent = (Control) ((WrapControl)CRunner.htControls[parentName]).control;
-			parent.Controls.Add((Control) newObject);
+			parent.Controls.Add(newObject);
 			
 			AddEvents(newObject);
 			return new MethodReturn(place);

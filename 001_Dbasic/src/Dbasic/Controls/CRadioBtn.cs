@@ -16,7 +16,7 @@ namespace Dbasic.Controls
 		protected override MethodReturn Property(string name,Place place,bool assign,ref Locals locals)
 		{
 			WrapControl wc = (WrapControl) CRunner.htControls[name];
-			EnhancedControls.CEnhancedRadioBtn brn = (EnhancedControls.CEnhancedRadioBtn)wc.control;
+			EnhancedControls.CEnhancedRadioBtn rdo = (EnhancedControls.CEnhancedRadioBtn)wc.control;
 			string action;
 			if(CRunner.CheckNextWord(place))
 			{
@@ -49,12 +49,12 @@ namespace Dbasic.Controls
 					place = rr2.place;
 					if(rr2.vString == "false" || rr2.vString == "0")
 					{
-						brn.Checked = false;
+						rdo.Checked = false;
 						return new MethodReturn(place);
 					}
 					else if(rr2.vString == "true" || rr2.vString == "1")
 					{
-						brn.Checked = true;
+						rdo.Checked = true;
 						return new MethodReturn(place);
 					}
 					else
@@ -64,12 +64,12 @@ namespace Dbasic.Controls
 				}
 				else
 				{
-					return new MethodReturn(place,brn.Checked.ToString(CRunner.cul).ToLower(),0);
+					return new MethodReturn(place,rdo.Checked.ToString(CRunner.cul).ToLower(),0);
 				}
 			}
 			if(CRunner.htSharedProperties.Contains(action))
 			{
-				return CRunner.SharedProperties(brn,action,ref place,assign,ref locals);
+				return CRunner.SharedProperties(rdo,action,ref place,assign,ref locals);
 			}
 			return new MethodReturn(place);
 		}
@@ -109,20 +109,20 @@ namespace Dbasic.Controls
 			
 			rr2 = CRunner.RunCode(place,false,true,ref locals);
 			place = rr2.place;
-			int toX = (int) rr2.vDouble;
+			int width = (int) rr2.vDouble;
 			place.WordI++;
 			
 			rr2 = CRunner.RunCode(place,false,true,ref locals);
 			place = rr2.place;
-			int toY = (int) rr2.vDouble;
+			int height = (int) rr2.vDouble;
 			place.WordI++;
 			
 			rr2 = CRunner.RunCode(place,true,true,ref locals);
 			place = rr2.place;
 			string caption = rr2.vString;
 			
-			System.Drawing.Color toColor = System.Drawing.Color.FromArgb(255 << 24 | 212 << 16 | 208 << 8 | 200); 
-			System.Drawing.Color fromColor  = System.Drawing.Color.Black;
+			System.Drawing.Color backColor = System.Drawing.Color.FromArgb(255 << 24 | 212 << 16 | 208 << 8 | 200); 
+			System.Drawing.Color foreColor  = System.Drawing.Color.Black;
 			place.WordI++;
 			
 			EnhancedControls.CEnhancedRadioBtn newObject = new EnhancedControls.CEnhancedRadioBtn();
@@ -130,14 +130,14 @@ namespace Dbasic.Controls
 			newObject.name = name;
 			newObject.Left = left;
 			newObject.Top = top;
-			newObject.Height = toY;
-			newObject.Width = toX;
+			newObject.Height = height;
+			newObject.Width = width;
 			newObject.Text = caption;
-			newObject.BackColor = toColor;
-			newObject.ForeColor = fromColor;
+			newObject.BackColor = backColor;
+			newObject.ForeColor = foreColor;
 			newObject.Visible = true;
 			Control parent = (Control) ((WrapControl)CRunner.htControls[parentName]).control;
-			parent.Controls.Add((Control) newObject);
+			parent.Controls.Add(newObject);
 			
 			AddEvents(newObject);
 			return new MethodReturn(place);
@@ -192,7 +192,7 @@ namespace Dbasic.Controls
 		}
 		public void ShortAdd(string s)
 		{
-			CBuildDesigner.RadioBtnGetProperties(s, out string name2, out string name, out int left, out int top, out int width , out int height, out string caption,
+			CBuildDesigner.RadioBtnGetProperties(s, out string parentName, out string name, out int left, out int top, out int width , out int height, out string caption,
 																							out System.Drawing.Color backColor, out System.Drawing.Color foreColor, out bool enabled, out bool visible, out bool isChecked,
 																							out float fontSize);
 
@@ -211,7 +211,7 @@ namespace Dbasic.Controls
 			radioBtn.Checked = isChecked;
 			radioBtn.Font = new System.Drawing.Font(radioBtn.Font.Name,fontSize,radioBtn.Font.Style);
 			CRunner.htControls.Add(radioBtn.name, new WrapControl(radioBtn, this));
-			Control parent = (Control) ((WrapControl)CRunner.htControls[name2.ToLower()]).control;
+			Control parent = (Control) ((WrapControl)CRunner.htControls[parentName.ToLower()]).control;
 			parent.Controls.Add(radioBtn);
 
 			AddEvents(radioBtn);

@@ -13,7 +13,7 @@ namespace Dbasic.Controls
         protected override MethodReturn Property(String name, Place place, bool assign, ref Locals locals)
         {
             WrapControl wrapControl = (WrapControl)CRunner.htControls[name];
-            SaveFileDialog enhancedSaveDialog = (SaveFileDialog)wrapControl.control;
+            SaveFileDialog saveDialog = (SaveFileDialog)wrapControl.control;
             place.WordI++;
             Word word = CRunner.nextWord(true, ref place);
             String s = word.Value;
@@ -30,13 +30,13 @@ namespace Dbasic.Controls
                     {
                         RunReturn runReturn = CRunner.RunCode(place, true, true, ref locals);
                         place = runReturn.place;
-                        enhancedSaveDialog.FileName = runReturn.vString;
+                        saveDialog.FileName = runReturn.vString;
                         return new MethodReturn(place);
 
                     }
                     else
                     {
-                        return new MethodReturn(place, enhancedSaveDialog.FileName, 0);
+                        return new MethodReturn(place, saveDialog.FileName, 0);
                     }
 
                 case "filter":
@@ -44,18 +44,18 @@ namespace Dbasic.Controls
                     {
                         RunReturn runReturn = CRunner.RunCode(place, true, true, ref locals);
                         place = runReturn.place;
-                        enhancedSaveDialog.Filter = runReturn.vString;
+                        saveDialog.Filter = runReturn.vString;
                         return new MethodReturn(place);
 
                     }
                     else
                     {
-                        return new MethodReturn(place, enhancedSaveDialog.Filter, 0);
+                        return new MethodReturn(place, saveDialog.Filter, 0);
                     }
 
                 case "show":
                     // no assignment possible
-                    DialogResult dialogResult = enhancedSaveDialog.ShowDialog();
+                    DialogResult dialogResult = saveDialog.ShowDialog();
                     return new MethodReturn(place, ((int)dialogResult).ToString(CRunner.cul), 0);
             }
 
@@ -69,14 +69,14 @@ namespace Dbasic.Controls
 
         public void ShortAdd(String s)
         {
-            Dbasic.EnhancedControls.CEnhancedSaveDialog enhancedPrintDialog = new Dbasic.EnhancedControls.CEnhancedSaveDialog();
+            Dbasic.EnhancedControls.CEnhancedSaveDialog enhancedSaveDialog = new Dbasic.EnhancedControls.CEnhancedSaveDialog();
 
             int x, y;
-            String name, visibility, filter;
-            CBuildDesigner.SaveDialogGetProperties(s, out visibility, out name, out x, out y, out filter);
-            enhancedPrintDialog.name = name.ToLower();
-            ((FileDialog)enhancedPrintDialog.control).Filter = filter;
-            CRunner.htControls.Add(enhancedPrintDialog.name, new WrapControl(enhancedPrintDialog.control, this));
+            String name, parentName, filter;
+            CBuildDesigner.SaveDialogGetProperties(s, out parentName, out name, out x, out y, out filter);
+            enhancedSaveDialog.name = name.ToLower();
+            enhancedSaveDialog.control.Filter = filter;
+            CRunner.htControls.Add(enhancedSaveDialog.name, new WrapControl(enhancedSaveDialog.control, this));
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Dbasic.Controls
 			RunReturn textRet = this.CRunner.RunCode(place, true, true, ref locals);
 			place = textRet.place;
 			string text = textRet.vString;
-			Color color = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(212)), ((System.Byte)(208)), ((System.Byte)(200)));
+			Color color = System.Drawing.Color.FromArgb(255, 212, 208, 200);
 			Color textColor = Color.Black;
 
 			place.WordI += 1;

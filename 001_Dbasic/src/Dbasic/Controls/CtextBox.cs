@@ -49,7 +49,7 @@ namespace Dbasic.Controls
             
             if(CRunner.htSharedProperties.Contains(p))
             { 
-               return CRunner.SharedProperties((Control)txt, p, ref place, assign, ref locals);
+               return CRunner.SharedProperties(txt, p, ref place, assign, ref locals);
             }
  
 
@@ -122,37 +122,37 @@ namespace Dbasic.Controls
           place.WordI += 1;
           Word w;
           
-          int l,t,width,height;
-          string n, me, text; 
+          int left,top,width,height;
+          string name, parentName, text; 
           Color backColor;
 
           w = CRunner.nextWord(false, ref place);
 
           if(((w.KeyWord & CConstants.Immediate) == CConstants.Immediate) && CRunner.htControls.Contains(w.Value.ToLower()))
           {
-            me = CRunner.nextWord(true, ref place).Value.ToLower();
+            parentName = CRunner.nextWord(true, ref place).Value.ToLower();
           }
           else
           {
              r = CRunner.RunCode(place, true,true, ref locals);
              place = r.place;
-             me = r.vString.ToLower();
+             parentName = r.vString.ToLower();
           }
                     
           place.WordI += 1;
           r = CRunner.RunCode(place, true, true, ref locals);
           place = r.place;
-          n = r.vString.ToLower();
+          name = r.vString.ToLower();
 
           place.WordI += 1;
           r = CRunner.RunCode(place, false, true, ref locals);
           place = r.place;
-          l = (int)r.vDouble;
+          left = (int)r.vDouble;
 
           place.WordI += 1;
           r = CRunner.RunCode(place, false,true, ref locals);
           place = r.place;
-          t = (int)r.vDouble;
+          top = (int)r.vDouble;
 
           place.WordI += 1;
           r = CRunner.RunCode(place, false, true, ref locals);
@@ -175,10 +175,10 @@ namespace Dbasic.Controls
           place.WordI += 1;
                      
           txt = new CEnhancedTextBox();
-          CRunner.htControls.Add(n, new WrapControl((Control)txt, this));
-          txt.name = n;
-          txt.Left = l;
-          txt.Top = t;
+          CRunner.htControls.Add(name, new WrapControl(txt, this));
+          txt.name = name;
+          txt.Left = left;
+          txt.Top = top;
           txt.Height = height;
           txt.Width = width;
           txt.Text = text;
@@ -186,7 +186,7 @@ namespace Dbasic.Controls
           txt.ForeColor = foreColor;
           txt.Visible = true;
           
-          Control ctrl =  (Control)((WrapControl)CRunner.htControls[me]).control;
+          Control ctrl =  (Control)((WrapControl)CRunner.htControls[parentName]).control;
                      
           ctrl.Controls.Add(txt);
 
@@ -300,10 +300,10 @@ namespace Dbasic.Controls
           if(multiline) txt.ScrollBars= ScrollBars.Vertical;
           txt.Font = new Font(txt.Font.Name, FontSize, txt.Font.Style);
           
-          CRunner.htControls.Add(txt.name, new WrapControl((Control)txt, this));
+          CRunner.htControls.Add(txt.name, new WrapControl(txt, this));
 
           Control ctrl =  (Control)((WrapControl)CRunner.htControls[parentName.ToLower()]).control;
-          ctrl.Controls.Add((Control)txt);
+          ctrl.Controls.Add(txt);
 
           AddEvents(txt);
         }

@@ -73,17 +73,17 @@ namespace Dbasic.EnhancedControls
         {
             get
             {
-              string zzz;
+              string text;
               
               try
               {
-                zzz = Value.ToString(dateFormat.ToLower().Replace("m", "M"), Dbasic.CRunner.cul);
+                text = Value.ToString(dateFormat.ToLower().Replace("m", "M"), Dbasic.CRunner.cul);
               }
               catch
               {
-                zzz = "?????";
+                text = "?????";
               }
-              return zzz;
+              return text;
             }
 
             set
@@ -108,10 +108,10 @@ namespace Dbasic.EnhancedControls
 
             m_graphics.Clear(BackColor);
 
-            Size fonSize = m_graphics.MeasureString(Text, Font).ToSize();
+            Size textSize = m_graphics.MeasureString(Text, Font).ToSize();
             m_graphics.DrawString(Text, Font,
                 Enabled ? m_brushFore : m_brushDisabled,
-                4, (Height - fonSize.Height) / 2); 
+                4, (Height - textSize.Height) / 2); 
 
             m_graphics.FillPolygon(m_brushFrame, m_arrowPoints);
 
