@@ -14,7 +14,7 @@ namespace Dbasic.Controls
             WrapControl wrap = (WrapControl)CRunner.htControls[name];
             ArrayList arrayList = (ArrayList)wrap.control;
             place.WordI++;
-            Word word = CRunner.nextWord(STRING, ref place);
+            Word word = CRunner.nextWord(true, ref place);
             string key = word.Value;
             if (assign) place.WordI++;
 

@@ -28,9 +28,9 @@ namespace Dbasic.Controls
             switch (key)
             {
                 case "loadpicture":
-                    RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-                    place = cde.place;
-                    img.picFile = cde.vString;
+                    RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+                    place = rr.place;
+                    img.picFile = rr.vString;
                     LoadPicture(img);
                     place.WordI++;
                     return new MethodReturn(place);
@@ -38,12 +38,12 @@ namespace Dbasic.Controls
                 case "image":
                     if (assign)
                     {
-                        cde = CRunner.RunCode(place, true, true, ref locals);
-                        place = cde.place;
+                        rr = CRunner.RunCode(place, true, true, ref locals);
+                        place = rr.place;
 
-                        img.picFile = cde.vString;
+                        img.picFile = rr.vString;
 
-                        if (cde.vString.Length == 0)
+                        if (rr.vString.Length == 0)
                         {
                             img.Image = null;
                         }
@@ -63,9 +63,9 @@ namespace Dbasic.Controls
                 case "mode":
                     if (assign)
                     {
-                        cde = CRunner.RunCode(place, true, true, ref locals);
-                        place = cde.place;
-                        img.imageMode = cde.vString;
+                        rr = CRunner.RunCode(place, true, true, ref locals);
+                        place = rr.place;
+                        img.imageMode = rr.vString;
 
                         LoadPicture(img);
                         return new MethodReturn(place);
@@ -102,9 +102,9 @@ namespace Dbasic.Controls
             }
             else
             {
-                RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-                place = cde.place;
-                parent = cde.vString.ToLower();
+                RunReturn parentReturn = CRunner.RunCode(place, true, true, ref locals);
+                place = parentReturn.place;
+                parent = parentReturn.vString.ToLower();
             }
 
             place.WordI++;

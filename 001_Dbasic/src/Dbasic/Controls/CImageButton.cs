@@ -29,16 +29,16 @@ namespace Dbasic.Controls
                 case "image":
                     if (assign)
                     {
-                        RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-                        place = cde.place;
+                        RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+                        place = rr.place;
 
-                        if (cde.vString.Length == 0)
+                        if (rr.vString.Length == 0)
                         {
                             btn.MyBitmap = null;
                         }
                         else
                         {
-                            btn.MyBitmap = CRunner.BitmapFromString(cde.vString);
+                            btn.MyBitmap = CRunner.BitmapFromString(rr.vString);
                         }
 
                         btn.Refresh();
@@ -54,9 +54,9 @@ namespace Dbasic.Controls
                 case "mode":
                     if (assign)
                     {
-                        RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-                        place = cde.place;
-                        btn.imageMode = cde.vString;
+                        RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+                        place = rr.place;
+                        btn.imageMode = rr.vString;
                        
                         btn.Refresh();
                         return new MethodReturn(place);
@@ -69,9 +69,9 @@ namespace Dbasic.Controls
                 case "transparent":
                     if (assign)
                     {
-                        RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-                        place = cde.place;
-                        btn.Transparent = Boolean.Parse(cde.vString.ToLower());
+                        RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+                        place = rr.place;
+                        btn.Transparent = Boolean.Parse(rr.vString.ToLower());
 
                         btn.Refresh();
                         return new MethodReturn(place);

@@ -34,12 +34,12 @@ namespace Dbasic.Controls
                         CRunner.ThrowError("Missing \"(\".", place.LineI);
                     }
 
-                    RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-                    place = cde.place;
+                    RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+                    place = rr.place;
 
                     place.WordI++;
 
-                    al.Add(CRunner.BitmapFromString(cde.vString));
+                    al.Add(CRunner.BitmapFromString(rr.vString));
 
                     return new MethodReturn(place);
                    
@@ -52,18 +52,18 @@ namespace Dbasic.Controls
                         CRunner.ThrowError("Missing \"(\".", place.LineI);
                     }
 
-                    cde = CRunner.RunCode(place, false, true, ref locals);
-                    place = cde.place;
+                    rr = CRunner.RunCode(place, false, true, ref locals);
+                    place = rr.place;
 
                     place.WordI++;
-                    int indx = (int)cde.vDouble;
+                    int indx = (int)rr.vDouble;
 
-                    cde = CRunner.RunCode(place, true, true, ref locals);
-                    place = cde.place;
+                    rr = CRunner.RunCode(place, true, true, ref locals);
+                    place = rr.place;
 
                     place.WordI++;
 
-                    al.Insert(indx, CRunner.BitmapFromString(cde.vString));
+                    al.Insert(indx, CRunner.BitmapFromString(rr.vString));
 
                     return new MethodReturn(place);
 
@@ -78,12 +78,12 @@ namespace Dbasic.Controls
                         CRunner.ThrowError("Missing \"(\".", place.LineI);
                     }
 
-                    cde = CRunner.RunCode(place, false, true, ref locals);
-                    place = cde.place;
+                    rr = CRunner.RunCode(place, false, true, ref locals);
+                    place = rr.place;
 
                     place.WordI++;
 
-                    al.RemoveAt((int)cde.vDouble);
+                    al.RemoveAt((int)rr.vDouble);
 
                     return new MethodReturn(place);
 
@@ -95,18 +95,18 @@ namespace Dbasic.Controls
 
                     if (assign)
                     {
-                        cde = CRunner.RunCode(place, false, true, ref locals);
-                        place = cde.place;
+                        rr = CRunner.RunCode(place, false, true, ref locals);
+                        place = rr.place;
 
-                        int indx1 = (int)cde.vDouble;
+                        int indx1 = (int)rr.vDouble;
 
                         place.WordI++;
                         place.WordI++;
 
-                        cde = CRunner.RunCode(place, true, true, ref locals);
-                        place = cde.place;
+                        rr = CRunner.RunCode(place, true, true, ref locals);
+                        place = rr.place;
 
-                        al[indx1] = CRunner.BitmapFromString(cde.vString);
+                        al[indx1] = CRunner.BitmapFromString(rr.vString);
 
                         return new MethodReturn(place);
                     }
@@ -114,9 +114,9 @@ namespace Dbasic.Controls
                     {
                         place.WordI++;
                         
-                        cde = CRunner.RunCode(place, false, true, ref locals);
-                        place = cde.place;
-                        int indx2 = (int)cde.vDouble;
+                        rr = CRunner.RunCode(place, false, true, ref locals);
+                        place = rr.place;
+                        int indx2 = (int)rr.vDouble;
                         
                         place.WordI++;
 
@@ -128,28 +128,28 @@ namespace Dbasic.Controls
 
                 case "pixel":
                     place.WordI++;
-                    cde = CRunner.RunCode(place, false, true, ref locals);
-                    place = cde.place;
+                    rr = CRunner.RunCode(place, false, true, ref locals);
+                    place = rr.place;
 
-                    int index = (int)cde.vDouble;
+                    int index = (int)rr.vDouble;
 
                     return CRunner.Cform.GetPixel((Bitmap)al[index], place, ref locals);
 
                 case "width":
                     place.WordI++;
-                    cde = CRunner.RunCode(place, false, true, ref locals);
-                    place = cde.place;
+                    rr = CRunner.RunCode(place, false, true, ref locals);
+                    place = rr.place;
 
                     place.WordI++;
-                    return new MethodReturn(place, ((Bitmap)al[(int)cde.vDouble]).Width.ToString(CRunner.cul), 0);
+                    return new MethodReturn(place, ((Bitmap)al[(int)rr.vDouble]).Width.ToString(CRunner.cul), 0);
 
                 case "height":
                     place.WordI++;
-                    cde = CRunner.RunCode(place, false, true, ref locals);
-                    place = cde.place;
+                    rr = CRunner.RunCode(place, false, true, ref locals);
+                    place = rr.place;
 
                     place.WordI++;
-                    return new MethodReturn(place, ((Bitmap)al[(int)cde.vDouble]).Height.ToString(CRunner.cul), 0);
+                    return new MethodReturn(place, ((Bitmap)al[(int)rr.vDouble]).Height.ToString(CRunner.cul), 0);
 
             }
 
@@ -167,9 +167,9 @@ namespace Dbasic.Controls
 
             //name
 
-            RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-            place = cde.place;
-            string nm = cde.vString.ToLower();
+            RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+            place = rr.place;
+            string nm = rr.vString.ToLower();
 
             place.WordI++;
 

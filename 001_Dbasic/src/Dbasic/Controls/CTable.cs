@@ -430,7 +430,7 @@ namespace Dbasic.Controls
 		private void SaveCSV(string fileName, char sep, bool includeHeader, DataTable dt) {
 			int rows=dt.Rows.Count;
 			int cols=dt.Columns.Count;
-			bool[] str=new bool[cols];
+			bool[] isNumber=new bool[cols];
 			StringBuilder sb=new StringBuilder();
 			char[] pChar=("\"\r\n"+sep).ToCharArray();
 			using (StreamWriter csv = new StreamWriter(Path.Combine(CRunner.b4pDir, fileName), false, Encoding.UTF8)) {
@@ -438,8 +438,8 @@ namespace Dbasic.Controls
 				// write header
 				for(i=0;i<cols;i++) {
 					if (includeHeader) sb.Append(Word(dt.Columns[i].ColumnName, pChar, sep));
-					if (dt.Columns[i].DataType==System.Type.GetType("System.Double")) str[i]=true;
-					else str[i]=false;
+					if (dt.Columns[i].DataType==System.Type.GetType("System.Double")) isNumber[i]=true;
+					else isNumber[i]=false;
 				}
 				if (includeHeader) {
 					sb[sb.Length-1]='\r';
@@ -447,7 +447,7 @@ namespace Dbasic.Controls
 				}
 				foreach(DataRow dr in dt.Rows) {
 					for(i=0;i<cols;i++) {
-						if (str[i]) sb.Append(Word(((double)dr[i]).ToString(CRunner.cul), pChar, sep));
+						if (isNumber[i]) sb.Append(Word(((double)dr[i]).ToString(CRunner.cul), pChar, sep));
 						else sb.Append(Word((string)dr[i], pChar, sep));
 					}
 					sb[sb.Length-1]='\r';
@@ -514,7 +514,7 @@ namespace Dbasic.Controls
 							}
 						}
 					}
-					bool[] str=new bool[aList.Count];
+					bool[] isNumber=new bool[aList.Count];
 					int colCount=aList.Count;
 					object[] array=new object[colCount];
 					if (createColumns) {
@@ -544,12 +544,12 @@ namespace Dbasic.Controls
 						}
 						for(int i=0;i<colCount;i++) {
 							if (dt.Columns[i].DataType==System.Type.GetType("System.Double")) {
-								str[i]=true;
+								isNumber[i]=true;
 								if (headerExist==false) {
 									array[i] = double.Parse((string) aList[i], CRunner.cul);
 								}
 							} else {
-								str[i]=false;
+								isNumber[i]=false;
 								if (headerExist==false) {
 									array[i] = (string) aList[i];
 								}
@@ -561,10 +561,10 @@ namespace Dbasic.Controls
 					int z;
 					while (pos < data.Length - 1) {
 						for(z=0;z<colCount-1;z++) {
-							if (str[z]) array[z] = double.Parse(ReadWord(ref data, ref pos, sep), CRunner.cul);
+							if (isNumber[z]) array[z] = double.Parse(ReadWord(ref data, ref pos, sep), CRunner.cul);
 							else array[z] = ReadWord(ref data, ref pos, sep);
 						}
-						if (str[z]) array[z] = double.Parse(ReadWord(ref data, ref pos, '\r'), CRunner.cul);
+						if (isNumber[z]) array[z] = double.Parse(ReadWord(ref data, ref pos, '\r'), CRunner.cul);
 						else array[z] =  ReadWord(ref data, ref pos, '\r');
 						
 						pos++;

@@ -225,10 +225,10 @@ namespace Dbasic.Controls
         Place Polygon(CEnhancedForm form,
                    Graphics g,
                    Place place,ref Locals locals){
-            int x1,y1,x2,y2,v1i2;
-            string v2_="";
-            string v1_;
-            int v1i1,v2i1=0,v1i,v2i,len;
+            int x1,y1,x2,y2,i;
+            string yArrayName="";
+            string xArrayName;
+            int xStart,yStart=0,xi,yi,len;
             bool isArray;
             bool isArray2=false;
             bool filled=false;
@@ -240,12 +240,12 @@ namespace Dbasic.Controls
             System.Drawing.Point[] pts;
             string[,] array2Str;
             string[]    arrayStr;
-            System.Collections.ArrayList arrayOf;
+            System.Collections.ArrayList arrayList;
             v=CRunner.nextWord(true,ref place);
-            v1_=v.Value;
+            xArrayName=v.Value;
             v=CRunner.nextWord(true,ref place);
             if(v.Value=="("){place.WordI+=2;}//assign array to
-            obj=CRunner.globals.Arrays[v1_];
+            obj=CRunner.globals.Arrays[xArrayName];
             if(obj==null){
                 isArray=false;
             }else{
@@ -254,16 +254,16 @@ namespace Dbasic.Controls
             }
             rr=CRunner.RunCode(place,false,true,ref locals);
             place=rr.place;
-            v1i1=(int)rr.vDouble;
+            xStart=(int)rr.vDouble;
             if(!(isArray2)){
                 place.WordI+=1;
                 v=CRunner.nextWord(true,ref place);
-                v2_=v.Value;
+                yArrayName=v.Value;
                 v=CRunner.nextWord(true,ref place);
                 if(v.Value=="("){place.WordI+=2;}//assign array to
                 rr=CRunner.RunCode(place,false,true,ref locals);
                 place=rr.place;
-                v2i1=(int)rr.vDouble;
+                yStart=(int)rr.vDouble;
             }
                 place.WordI+=1;
                 rr=CRunner.RunCode(place,false,true,ref locals);
@@ -274,49 +274,49 @@ namespace Dbasic.Controls
                 pts=new System.Drawing.Point[len];
                 if(isArray2){
                     array2Str=(string[,])obj;
-                    x1=x2=pts[0].X=(int)double.Parse(array2Str[v1i1,0],Dbasic.CRunner.cul);
-                    y1=y2=pts[0].Y=(int)double.Parse(array2Str[v1i1,1],Dbasic.CRunner.cul);
-                    for(v1i2=1;v1i2<len;v1i2++){
-                        x1=Math.Min(x1,pts[v1i2].X=
-                                 (int)double.Parse(array2Str[v1i1+v1i2,0],Dbasic.CRunner.cul));
-                        x2=Math.Max(x2,pts[v1i2].X);
-                        y1=Math.Min(y1,pts[v1i2].Y=
-                                 (int)double.Parse(array2Str[v1i1+v1i2,1],Dbasic.CRunner.cul));
-                        y2=Math.Max(y2,pts[v1i2].Y);
+                    x1=x2=pts[0].X=(int)double.Parse(array2Str[xStart,0],Dbasic.CRunner.cul);
+                    y1=y2=pts[0].Y=(int)double.Parse(array2Str[xStart,1],Dbasic.CRunner.cul);
+                    for(i=1;i<len;i++){
+                        x1=Math.Min(x1,pts[i].X=
+                                 (int)double.Parse(array2Str[xStart+i,0],Dbasic.CRunner.cul));
+                        x2=Math.Max(x2,pts[i].X);
+                        y1=Math.Min(y1,pts[i].Y=
+                                 (int)double.Parse(array2Str[xStart+i,1],Dbasic.CRunner.cul));
+                        y2=Math.Max(y2,pts[i].Y);
                     }
                 }else{
                     if(!isArray){
-                        arrayOf=(System.Collections.ArrayList)((WrapControl)CRunner.htControls[v1_]).control;
-                        x1=x2=pts[0].X=(int)double.Parse((string)arrayOf[v1i1],Dbasic.CRunner.cul);
-                        for(v1i=1;v1i<len;v1i++){
-                            x1=Math.Min(x1,pts[v1i].X=
-                                       (int)double.Parse((string)arrayOf[v1i1+v1i],Dbasic.CRunner.cul));
-                            x2=Math.Max(x2,pts[v1i].X);
+                        arrayList=(System.Collections.ArrayList)((WrapControl)CRunner.htControls[xArrayName]).control;
+                        x1=x2=pts[0].X=(int)double.Parse((string)arrayList[xStart],Dbasic.CRunner.cul);
+                        for(xi=1;xi<len;xi++){
+                            x1=Math.Min(x1,pts[xi].X=
+                                       (int)double.Parse((string)arrayList[xStart+xi],Dbasic.CRunner.cul));
+                            x2=Math.Max(x2,pts[xi].X);
                         }
                     }else{
                         arrayStr=(string[])obj;
-                        x1=x2=pts[0].X=(int)double.Parse(arrayStr[v1i1],Dbasic.CRunner.cul);
-                        for(v1i=1;v1i<len;v1i++){
-                            x1=Math.Min(x1,pts[v1i].X=
-                                       (int)double.Parse(arrayStr[v1i1+v1i],Dbasic.CRunner.cul));
-                            x2=Math.Max(x2,pts[v1i].X);
+                        x1=x2=pts[0].X=(int)double.Parse(arrayStr[xStart],Dbasic.CRunner.cul);
+                        for(xi=1;xi<len;xi++){
+                            x1=Math.Min(x1,pts[xi].X=
+                                       (int)double.Parse(arrayStr[xStart+xi],Dbasic.CRunner.cul));
+                            x2=Math.Max(x2,pts[xi].X);
                         }
                     }
                     if(!(isArray)){
-                        arrayOf=(System.Collections.ArrayList)((WrapControl)CRunner.htControls[v2_]).control;
-                        y1=y2=pts[0].Y=(int)double.Parse((string)arrayOf[v2i1],Dbasic.CRunner.cul);
-                        for(v2i=1;v2i<len;v2i++){
-                            y1=Math.Min(y1,pts[v2i].Y=
-                                       (int)double.Parse((string)arrayOf[v2i1+v2i],Dbasic.CRunner.cul));
-                            y2=Math.Max(y2,pts[v2i].Y);
+                        arrayList=(System.Collections.ArrayList)((WrapControl)CRunner.htControls[yArrayName]).control;
+                        y1=y2=pts[0].Y=(int)double.Parse((string)arrayList[yStart],Dbasic.CRunner.cul);
+                        for(yi=1;yi<len;yi++){
+                            y1=Math.Min(y1,pts[yi].Y=
+                                       (int)double.Parse((string)arrayList[yStart+yi],Dbasic.CRunner.cul));
+                            y2=Math.Max(y2,pts[yi].Y);
                         }
                     }else{
-                        arrayStr=(string[])CRunner.globals.Arrays[v2_];
-                        y1=y2=pts[0].Y=(int)double.Parse(arrayStr[v2i1],Dbasic.CRunner.cul);
-                        for(v2i=1;v2i<len;v2i++){
-                            y1=Math.Min(y1,pts[v2i].Y=
-                                       (int)double.Parse(arrayStr[v2i1+v2i],Dbasic.CRunner.cul));
-                            y2=Math.Max(y2,pts[v2i].Y);
+                        arrayStr=(string[])CRunner.globals.Arrays[yArrayName];
+                        y1=y2=pts[0].Y=(int)double.Parse(arrayStr[yStart],Dbasic.CRunner.cul);
+                        for(yi=1;yi<len;yi++){
+                            y1=Math.Min(y1,pts[yi].Y=
+                                       (int)double.Parse(arrayStr[yStart+yi],Dbasic.CRunner.cul));
+                            y2=Math.Max(y2,pts[yi].Y);
                         }
                     }
                 }
