@@ -14,9 +14,9 @@ namespace Dbasic.KeyWords
         {
             place.WordI++;
 
-            RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-            string objName = cde.vString.ToLower();
-            place = cde.place;
+            RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+            string objName = rr.vString.ToLower();
+            place = rr.place;
 
             place.WordI++;
 
@@ -24,9 +24,9 @@ namespace Dbasic.KeyWords
 
             place.WordI++;
 
-            cde = CRunner.RunCode(place, true, true, ref locals);
-            place = cde.place;
-            string funcName = cde.vString.ToLower();
+            rr = CRunner.RunCode(place, true, true, ref locals);
+            place = rr.place;
+            string funcName = rr.vString.ToLower();
 
             place.WordI++;
 

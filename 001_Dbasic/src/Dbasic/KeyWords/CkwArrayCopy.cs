@@ -13,41 +13,41 @@ namespace Dbasic.KeyWords
         {
             place.WordI++;
 
-            RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
-            place = cde.place;
+            RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
+            place = rr.place;
 
             Array l1 = (Array)CRunner.returnObject;
 
             place.WordI++;   // ","
 
-            cde = CRunner.RunCode(place, MATH, true, ref locals);
-            place = cde.place;
+            rr = CRunner.RunCode(place, MATH, true, ref locals);
+            place = rr.place;
 
-            int srcIndx = (int)cde.vDouble;
+            int srcIndx = (int)rr.vDouble;
 
             place.WordI++;   // ","
 
-            cde = CRunner.RunCode(place, MATH, true, ref locals);
+            rr = CRunner.RunCode(place, MATH, true, ref locals);
 
-            place = cde.place;
+            place = rr.place;
 
-            int length = (int)cde.vDouble;
+            int length = (int)rr.vDouble;
 
             place.WordI++;  // ","
 
 
-            cde = CRunner.RunCode(place, true, true, ref locals);
-            place = cde.place;
+            rr = CRunner.RunCode(place, true, true, ref locals);
+            place = rr.place;
 
             Array l2 = (Array)CRunner.returnObject;
 
             place.WordI++;  // ","
 
-            cde = CRunner.RunCode(place, MATH, true, ref locals);
+            rr = CRunner.RunCode(place, MATH, true, ref locals);
 
-            place = cde.place;
+            place = rr.place;
 
-            int targetIndx = (int)cde.vDouble;
+            int targetIndx = (int)rr.vDouble;
 
             place.WordI++;  //")"
 

@@ -12,20 +12,19 @@ namespace Dbasic.KeyWords
         public override MethodReturn Method(Place place, ref Locals locals)
         {
             place.WordI++;
-            RunReturn cde = CRunner.RunCode(place, true, true, ref locals);
+            RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
 
-            place = cde.place;
+            place = rr.place;
             Array l = (Array)CRunner.returnObject;
 
             int rank = 1;
 
-            if (CRunner.nextWord(MATH, ref place).Value == ",")
+            if (CRunner.nextWord(false, ref place).Value == ",")
             {
                 place.WordI++;
-                cde = new RunReturn();
-                cde = CRunner.RunCode(place, MATH, true, ref locals);
-                place = cde.place;
-                rank = (int)cde.vDouble;
+                rr = CRunner.RunCode(place, MATH, true, ref locals);
+                place = rr.place;
+                rank = (int)rr.vDouble;
             }
 
             place.WordI++;

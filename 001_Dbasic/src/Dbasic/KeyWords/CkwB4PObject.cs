@@ -12,12 +12,12 @@ namespace Dbasic.KeyWords
         {
             place.WordI++;
 
-            RunReturn cde = CRunner.RunCode(place, MATH, true, ref locals);
+            RunReturn rr = CRunner.RunCode(place, MATH, true, ref locals);
 
-            place = cde.place;
+            place = rr.place;
             place.WordI++;
 
-            switch ((int)cde.vDouble)
+            switch ((int)rr.vDouble)
             {
                 case 1:
                     CRunner.returnObject = CRunner;

@@ -1,5 +1,3 @@
-// ReSharper disable UnusedAutoPropertyAccessor.Local
-
 namespace Dbasic.KeyWords
 {
     public class CkwCPPC : CkeyWords

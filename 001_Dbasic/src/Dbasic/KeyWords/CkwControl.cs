@@ -1,6 +1,5 @@
 using System;
 using Dbasic.Controls;
-// ReSharper disable UnusedAutoPropertyAccessor.Local
 
 namespace Dbasic.KeyWords
 {
@@ -13,7 +12,7 @@ namespace Dbasic.KeyWords
 	  // Control Interface. 
 			//This class calls the functions of the appropriate B4P controls.
             place.WordI++;
-            int sbStart = place.WordI;
+            int startWordI = place.WordI;
             RunReturn nameReturn = this.CRunner.RunCode(place, true, true, ref locals);
             place = nameReturn.place;
             place.WordI++;
@@ -21,13 +20,13 @@ namespace Dbasic.KeyWords
             WrapControl wcItem = (WrapControl)this.CRunner.htControls[nameOfItem];
             CControls cItem = wcItem.cControl;
             bool blnSetProperty;
-            if (sbStart == 1)
+            if (startWordI == 1)
             {
                 blnSetProperty = true;
             }
             else
             {
-                Word prevWord = this.CRunner.GetWord(place.LineI, sbStart - 2);
+                Word prevWord = this.CRunner.GetWord(place.LineI, startWordI - 2);
                 if (prevWord.KeyWord == 5 || prevWord.Value == "then" || prevWord.Value == "else")
                 {
                     blnSetProperty = true;
@@ -37,8 +36,7 @@ namespace Dbasic.KeyWords
                     blnSetProperty = false;
                 }
             }
-            MethodReturn mreturn = cItem.Run(nameOfItem, place, blnSetProperty, ref locals);
-            return mreturn;
+            return cItem.Run(nameOfItem, place, blnSetProperty, ref locals);
         }
 
     }

@@ -9,7 +9,7 @@ namespace Dbasic.KeyWords
         {
             Word nameWord;
             string varName;
-            int dimension = 0;
+            int arraySize1 = 0;
             RunReturn returnValue;
             while (true)
             {
@@ -25,20 +25,20 @@ namespace Dbasic.KeyWords
                     locals.Reg.Add(varName, "");
                     continue;
                 }
-                int arraySize1 = 1, arraySize2 = 0, arraySize3 = 0;
+                int dimensions = 1, arraySize2 = 0, arraySize3 = 0;
                 CRunner.globals.Arrays.Remove(varName);
                 returnValue = CRunner.RunCode(place, false, true, ref locals);
                 place = returnValue.place;
-                dimension = (int) returnValue.vDouble;
+                arraySize1 = (int) returnValue.vDouble;
                 if (CRunner.nextWord(true, ref place).Value == ",")
                 {
-                    arraySize1 = arraySize1 + 1;
+                    dimensions = dimensions + 1;
                     returnValue = CRunner.RunCode(place, false, true, ref locals);
                     place = returnValue.place;
                     arraySize2 = (int) returnValue.vDouble;
                     if (CRunner.nextWord(true, ref place).Value == ",")
                     {
-                        arraySize1 = arraySize1 + 1;
+                        dimensions = dimensions + 1;
                         returnValue = CRunner.RunCode(place, false, true, ref locals);
                         place = returnValue.place;
                         arraySize3 = (int) returnValue.vDouble;
@@ -47,16 +47,16 @@ namespace Dbasic.KeyWords
                 }
                 if (!CRunner.CheckNextWord(place))
                 {
-                    switch (arraySize1)
+                    switch (dimensions)
                     {
                         case 1:
-                            CRunner.globals.Arrays.Add(varName, new string[dimension]);
+                            CRunner.globals.Arrays.Add(varName, new string[arraySize1]);
                             break;
                         case 2:
-                            CRunner.globals.Arrays.Add(varName, new string[dimension, arraySize2]);
+                            CRunner.globals.Arrays.Add(varName, new string[arraySize1, arraySize2]);
                             break;
                         case 3:
-                            CRunner.globals.Arrays.Add(varName, new string[dimension, arraySize2, arraySize3]);
+                            CRunner.globals.Arrays.Add(varName, new string[arraySize1, arraySize2, arraySize3]);
                             break;
                     }
                     break;
@@ -66,16 +66,16 @@ namespace Dbasic.KeyWords
                     string typeName = CRunner.nextWord(true, ref place).Value;
                     typeName = typeName[0].ToString().ToUpper(CRunner.cul) + typeName.Substring(1).ToLower(CRunner.cul);
                     int[] arrayDims = null;
-                    switch (arraySize1)
+                    switch (dimensions)
                     {
                         case 1:
-                            arrayDims = new[] { dimension };
+                            arrayDims = new[] { arraySize1 };
                             break;
                         case 2:
-                            arrayDims = new[] { dimension, arraySize2 };
+                            arrayDims = new[] { arraySize1, arraySize2 };
                             break;
                         case 3:
-                            arrayDims = new[] { dimension, arraySize2, arraySize3 };
+                            arrayDims = new[] { arraySize1, arraySize2, arraySize3 };
                             break;
                     }
                     Type arrayType = Type.GetType("System." + typeName);
@@ -89,16 +89,16 @@ namespace Dbasic.KeyWords
                 }
                 else
                 {
-                    switch (arraySize1)
+                    switch (dimensions)
                     {
                         case 1:
-                            CRunner.globals.Arrays.Add(varName, new string[dimension]);
+                            CRunner.globals.Arrays.Add(varName, new string[arraySize1]);
                             break;
                         case 2:
-                            CRunner.globals.Arrays.Add(varName, new string[dimension, arraySize2]);
+                            CRunner.globals.Arrays.Add(varName, new string[arraySize1, arraySize2]);
                             break;
                         case 3:
-                            CRunner.globals.Arrays.Add(varName, new string[dimension, arraySize2, arraySize3]);
+                            CRunner.globals.Arrays.Add(varName, new string[arraySize1, arraySize2, arraySize3]);
                             break;
                     }
                 }

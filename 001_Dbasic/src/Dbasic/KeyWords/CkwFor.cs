@@ -18,7 +18,7 @@ namespace Dbasic.KeyWords
 
             double num;
             string lname;
-            int number=0;
+            int index=0;
             bool blnSubscripts = false;
 
             this.CRunner.blnExitFlag = false;
@@ -28,7 +28,7 @@ namespace Dbasic.KeyWords
             {
                 blnSubscripts = true;
                 rr = this.CRunner.RunCode(new Place(place.LineI,place.WordI+2), false, true, ref locals);
-                number = (int)rr.vDouble;
+                index = (int)rr.vDouble;
                 if (this.CRunner.nextWord(false, ref rr.place).Value == ",") this.CRunner.ThrowError("Counter maximum dimension is 1.", place.LineI);
 
             }
@@ -69,7 +69,7 @@ namespace Dbasic.KeyWords
             else
             {
                 ht = this.CRunner.globals.Arrays;
-                num = double.Parse(((string[])this.CRunner.globals.Arrays[lname])[number], CRunner.cul);
+                num = double.Parse(((string[])this.CRunner.globals.Arrays[lname])[index], CRunner.cul);
             }
             if (!blnSubscripts)
             {
@@ -107,9 +107,9 @@ namespace Dbasic.KeyWords
                         rr = this.CRunner.RunCode(place, true, false, ref locals);
                         if (this.CRunner.blnReturnFlag || this.CRunner.blnExitFlag) break;
                         if (rr.word.Value != "next") this.CRunner.ThrowError("Syntax error.", rr.place.LineI);
-                        num = double.Parse(((string[])this.CRunner.globals.Arrays[lname])[number], CRunner.cul);
+                        num = double.Parse(((string[])this.CRunner.globals.Arrays[lname])[index], CRunner.cul);
                         num += step;
-                        ((string[])this.CRunner.globals.Arrays[lname])[number] = num.ToString(CRunner.cul);
+                        ((string[])this.CRunner.globals.Arrays[lname])[index] = num.ToString(CRunner.cul);
                     }
                 }
                 else if (step < 0)
@@ -119,9 +119,9 @@ namespace Dbasic.KeyWords
                         rr = this.CRunner.RunCode(place, true, false, ref locals);
                         if (this.CRunner.blnReturnFlag || this.CRunner.blnExitFlag) break;
                         if (rr.word.Value != "next") this.CRunner.ThrowError("Syntax error.", rr.place.LineI);
-                        num = double.Parse(((string[])this.CRunner.globals.Arrays[lname])[number], CRunner.cul);
+                        num = double.Parse(((string[])this.CRunner.globals.Arrays[lname])[index], CRunner.cul);
                         num += step;
-                        ((string[])this.CRunner.globals.Arrays[lname])[number] = num.ToString(CRunner.cul);
+                        ((string[])this.CRunner.globals.Arrays[lname])[index] = num.ToString(CRunner.cul);
                     }
                 }
             }

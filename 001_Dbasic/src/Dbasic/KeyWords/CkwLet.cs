@@ -19,7 +19,7 @@ namespace Dbasic.KeyWords
 
             word = this.CRunner.nextWord(true,ref place);
             name = word.Value;
-            int vttype = word.KeyWord;
+            int varFlags = word.KeyWord;
 
             int numSub = 0;
             int sub1 = 0;
@@ -42,25 +42,25 @@ namespace Dbasic.KeyWords
                 }
 
                 numSub++;
-                RunReturn rr7 = this.CRunner.RunCode(place, false, true, ref locals);
-                place = rr7.place;
-                sub1 = (int)rr7.vDouble;
+                RunReturn subscriptReturn = this.CRunner.RunCode(place, false, true, ref locals);
+                place = subscriptReturn.place;
+                sub1 = (int)subscriptReturn.vDouble;
 
                 word = this.CRunner.nextWord(true, ref place);
                 if (word.Value == ",")
                 {
                     numSub++;
-                    rr7 = this.CRunner.RunCode(place, false, true, ref locals);
-                    place = rr7.place;
-                    sub2 = (int)rr7.vDouble;
+                    subscriptReturn = this.CRunner.RunCode(place, false, true, ref locals);
+                    place = subscriptReturn.place;
+                    sub2 = (int)subscriptReturn.vDouble;
 
                     word = this.CRunner.nextWord(true, ref place);
                     if (word.Value == ",")
                     {
                         numSub++;
-                        rr7 = this.CRunner.RunCode(place, false, true, ref locals);
-                        place = rr7.place;
-                        sub3 = (int)rr7.vDouble;
+                        subscriptReturn = this.CRunner.RunCode(place, false, true, ref locals);
+                        place = subscriptReturn.place;
+                        sub3 = (int)subscriptReturn.vDouble;
 
                         place.WordI++;
                     }
@@ -76,38 +76,38 @@ namespace Dbasic.KeyWords
                 System.Array array = (System.Array)this.CRunner.globals.Arrays[name];
                 Type t = array.GetType().GetElementType();
 
-                object vari;
+                object elementValue;
                 if (t == typeof(string) || t == typeof(char) || t == typeof(bool))
                 {
                     RunReturn rr = this.CRunner.RunCode(place, true, true, ref locals);
-                    vari = Convert.ChangeType(rr.vString, t, CRunner.cul);
+                    elementValue = Convert.ChangeType(rr.vString, t, CRunner.cul);
                     place = rr.place;
                 }
                 else
                 {
                     RunReturn rr = this.CRunner.RunCode(place, false, true, ref locals);
-                    vari = Convert.ChangeType(rr.vDouble, t, CRunner.cul);
+                    elementValue = Convert.ChangeType(rr.vDouble, t, CRunner.cul);
                     place = rr.place;
                 }
 
                 switch (numSub)
                 {
                     case 1:
-                        array.SetValue(vari, sub1);
+                        array.SetValue(elementValue, sub1);
                         break;
                     case 2:
                         int[] sub = new int[] { sub1, sub2 };
-                        array.SetValue(vari, sub);
+                        array.SetValue(elementValue, sub);
                         break;
                     case 3:
                         sub = new int[] { sub1, sub2, sub3 };
-                        array.SetValue(vari, sub);
+                        array.SetValue(elementValue, sub);
                         break;
                 }
             }
             else
             {
-                if ((vttype & CConstants.Global) == CConstants.Global)
+                if ((varFlags & CConstants.Global) == CConstants.Global)
                 {
                     RunReturn rr = this.CRunner.RunCode(place, true, true, ref locals);
                     place = rr.place;

@@ -23,7 +23,6 @@ namespace Dbasic.KeyWords
             if (this.CRunner.nextWord(false, ref place).Value == ",")
             {
                 place.WordI++;
-                rr=new RunReturn();
                 rr = this.CRunner.RunCode(place, true, true,ref locals);
                 place = rr.place;
                 title = rr.vString;
@@ -81,8 +80,8 @@ namespace Dbasic.KeyWords
                 }
             }
             place.WordI++;
-            int opening = (int)MessageBox.Show(message, title, buttons, icon, MessageBoxDefaultButton.Button1);
-            return new MethodReturn(place, opening.ToString(CRunner.cul), 0);
+            int result = (int)MessageBox.Show(message, title, buttons, icon, MessageBoxDefaultButton.Button1);
+            return new MethodReturn(place, result.ToString(CRunner.cul), 0);
         }
     }
 }

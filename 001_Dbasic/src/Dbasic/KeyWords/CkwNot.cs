@@ -14,11 +14,11 @@ namespace Dbasic.KeyWords
 
 //Not(cond)
 
-            int ltp = -this.CRunner.nextWord(true,ref place).Level;
+            int endWordI = -this.CRunner.nextWord(true,ref place).Level;
             bool condition = !this.CRunner.Condition(ref place, ref locals);
-            if (ltp > 0)
+            if (endWordI > 0)
             {
-                place.WordI = ltp;
+                place.WordI = endWordI;
             }
             return new MethodReturn(place, condition.ToString(CRunner.cul).ToLower(), 0);
         }

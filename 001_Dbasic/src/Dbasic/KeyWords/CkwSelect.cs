@@ -15,11 +15,11 @@ namespace Dbasic.KeyWords
             int max= (int) this.CRunner.alGotoWords[i];
             rr = this.CRunner.RunCode(place, true, true, ref locals);
             place = rr.place;
-            string value2 = rr.vString;
+            string selectValue = rr.vString;
 
-            Word.WordType wwwwt = rr.word.wordType;
+            Word.WordType selectWordType = rr.word.wordType;
             string wN;
-            string value1;
+            string caseValue;
             for (int j = 1; j < max; )
             {
                 wN = (string)this.CRunner.alGotoWords[i + j];
@@ -31,22 +31,22 @@ namespace Dbasic.KeyWords
                 {
                     rr = this.CRunner.RunCode(place, true, true, ref locals);
                     place = rr.place;
-                    value1 = rr.vString;
+                    caseValue = rr.vString;
                     if (rr.word.Value == "else")
                     {
-                        value1 = value2;
+                        caseValue = selectValue;
                         place.WordI++;
                     }
 
-                    if (value2 == "0" || value1 == "0")
+                    if (selectValue == "0" || caseValue == "0")
                     {
-                        if ((value2 == "" && wwwwt == Word.WordType.Variable) || (value1 == "" && rr.word.wordType == Word.WordType.Variable))
+                        if ((selectValue == "" && selectWordType == Word.WordType.Variable) || (caseValue == "" && rr.word.wordType == Word.WordType.Variable))
                         {
-                            value1 = value2;
+                            caseValue = selectValue;
                         }
                     }
 
-                    if (value2 == value1)
+                    if (selectValue == caseValue)
                     {
                         place.LineI++;
                         place.WordI = -1;

@@ -21,26 +21,25 @@ namespace Dbasic.KeyWords
 
             Dbasic.Controls.CControls parent = ((WrapControl)this.CRunner.htControls[sender]).cControl;
 
-            bool CheckBeforeWord;
+            bool blnSetProperty;
             if (place.WordI == 0)
             {
-                CheckBeforeWord = true;
+                blnSetProperty = true;
             }
             else
             {
-                string wO = this.CRunner.GetWord(place.LineI, place.WordI - 1).Value;
-                if (wO == "for" || wO == "then" || wO == "else")
+                string prevWordValue = this.CRunner.GetWord(place.LineI, place.WordI - 1).Value;
+                if (prevWordValue == "for" || prevWordValue == "then" || prevWordValue == "else")
                 {
-                    CheckBeforeWord = true;
+                    blnSetProperty = true;
                 }
                 else
                 {
-                    CheckBeforeWord = false;
+                    blnSetProperty = false;
                 }
             }
 
-            MethodReturn mr = parent.Run(sender, place, CheckBeforeWord ,ref locals);
-            return mr;
+            return parent.Run(sender, place, blnSetProperty ,ref locals);
         }
 
     }

@@ -16,9 +16,7 @@ namespace Dbasic.KeyWords
             place = rr.place;
             place.WordI++;
 
-            Other.Sound m;
-            m = new Other.Sound(Path.Combine(CRunner.b4pDir, rr.vString));
-            m.Play();
+            new Other.Sound(Path.Combine(CRunner.b4pDir, rr.vString)).Play();
             return new MethodReturn(place);
         }
     }

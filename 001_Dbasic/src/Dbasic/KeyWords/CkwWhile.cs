@@ -13,8 +13,8 @@ namespace Dbasic.KeyWords
 
             RunReturn rr;
 
-            Place place1;
-            place1 = place;
+            Place conditionPlace;
+            conditionPlace = place;
             int i = CRunner.GetWord(place.LineI, place.WordI).Level;
             while (CRunner.Condition(ref place, ref locals))
             {
@@ -29,7 +29,7 @@ namespace Dbasic.KeyWords
                 {
                     CRunner.ThrowError("Syntax error.", rr.place.LineI);
                 }
-                place = place1;
+                place = conditionPlace;
             }
             CRunner.blnExitFlag = false;
             place = (Place)CRunner.alGotoWords[i];

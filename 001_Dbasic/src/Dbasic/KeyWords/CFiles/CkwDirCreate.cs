@@ -12,8 +12,7 @@ namespace Dbasic.KeyWords.CFiles
             RunReturn returnValue = CRunner.RunCode(place, true, true, ref locals);
             place = returnValue.place;
             place.WordI++;
-            string strValue = returnValue.vString;
-            Directory.CreateDirectory(Path.Combine(CRunner.b4pDir, strValue));
+            Directory.CreateDirectory(Path.Combine(CRunner.b4pDir, returnValue.vString));
             return new MethodReturn(place);
         }
     }

@@ -13,8 +13,7 @@ namespace Dbasic.KeyWords.CFiles
             RunReturn returnValue = CRunner.RunCode(place, true, true, ref locals);
             place = returnValue.place;
             place.WordI++;
-            string strValue = returnValue.vString;
-            return new MethodReturn(place, File.Exists(Path.Combine(CRunner.b4pDir, strValue)).ToString(CRunner.cul).ToLower(), 0);
+            return new MethodReturn(place, File.Exists(Path.Combine(CRunner.b4pDir, returnValue.vString)).ToString(CRunner.cul).ToLower(), 0);
         }
     }
 }

@@ -38,8 +38,7 @@ namespace Dbasic.KeyWords.CFiles
                         place.WordI++;
                     }
 
-                    var tmpStreamReader = new CStreamReader(Path.Combine(CRunner.b4pDir, fileAddress), ae);
-                    CRunner.htStreams.Add(fileIO, tmpStreamReader);
+                    CRunner.htStreams.Add(fileIO, new CStreamReader(Path.Combine(CRunner.b4pDir, fileAddress), ae));
                     break;
                 case "1": // writer
                     {
@@ -70,13 +69,11 @@ namespace Dbasic.KeyWords.CFiles
                                     break;
                             }
                         }
-                        var tmpStreamWriter = new CStreamWriter(Path.Combine(CRunner.b4pDir, fileAddress), blnAppend, ae);
-                        CRunner.htStreams.Add(fileIO, tmpStreamWriter);
+                        CRunner.htStreams.Add(fileIO, new CStreamWriter(Path.Combine(CRunner.b4pDir, fileAddress), blnAppend, ae));
                         break;
                     }
                 case "2": // random
-                    var tmpStreamRandom = new CStreamRandom(Path.Combine(CRunner.b4pDir, fileAddress), FileMode.OpenOrCreate, FileAccess.ReadWrite);
-                    CRunner.htStreams.Add(fileIO, tmpStreamRandom);
+                    CRunner.htStreams.Add(fileIO, new CStreamRandom(Path.Combine(CRunner.b4pDir, fileAddress), FileMode.OpenOrCreate, FileAccess.ReadWrite));
                     place.WordI++;
                     break;
             }

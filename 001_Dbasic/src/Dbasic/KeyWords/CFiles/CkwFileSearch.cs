@@ -4,7 +4,6 @@ using System.IO;
 
 using Dbasic;
 using Dbasic.Controls;
-using Dbasic.Controls;
 using System.Windows.Forms;
 
 namespace Dbasic.KeyWords.CFiles

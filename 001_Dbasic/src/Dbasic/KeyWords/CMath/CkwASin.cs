@@ -16,11 +16,11 @@ namespace Dbasic.KeyWords.CMath
                 CRunner.ThrowError("Missing \"(\"", place.LineI);
             }
 
-            RunReturn cde = CRunner.RunCode(place, MATH, true, ref locals);
+            RunReturn rr = CRunner.RunCode(place, MATH, true, ref locals);
 
-            place = cde.place;
+            place = rr.place;
             place.WordI++;
-            return new MethodReturn(place, Math.Asin(cde.vDouble).ToString(CRunner.cul), 0);
+            return new MethodReturn(place, Math.Asin(rr.vDouble).ToString(CRunner.cul), 0);
         }
     }
 }

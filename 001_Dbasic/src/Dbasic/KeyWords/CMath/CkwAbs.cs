@@ -12,11 +12,11 @@ namespace Dbasic.KeyWords.CMath
         public override MethodReturn Method(Place place, ref Locals locals)
         {
             place.WordI++;
-            RunReturn cde = CRunner.RunCode(place, MATH, true, ref locals);
+            RunReturn rr = CRunner.RunCode(place, MATH, true, ref locals);
 
-            place = cde.place;
+            place = rr.place;
             place.WordI++;
-            return new MethodReturn(place, Math.Abs(cde.vDouble).ToString(CRunner.cul), 0);
+            return new MethodReturn(place, Math.Abs(rr.vDouble).ToString(CRunner.cul), 0);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-// ReSharper disable UnusedAutoPropertyAccessor.Local
 
 namespace Dbasic.KeyWords.CMath
 {
@@ -13,8 +12,7 @@ namespace Dbasic.KeyWords.CMath
             RunReturn returnValue = CRunner.RunCode(place, false, true, ref locals);
             place = returnValue.place;
             place.WordI++;
-            var dblValue = returnValue.vDouble;
-            return new MethodReturn(place, Math.Cos(dblValue).ToString(CRunner.cul), 0);
+            return new MethodReturn(place, Math.Cos(returnValue.vDouble).ToString(CRunner.cul), 0);
         }
     }
 }

@@ -15,9 +15,8 @@ namespace Dbasic.KeyWords.CMath
             RunReturn rr = this.CRunner.RunCode(place, false, true, ref locals);
             place = rr.place;
             place.WordI++;
-            double number = rr.vDouble;
 
-            return new MethodReturn(place, Math.Log(number).ToString(CRunner.cul), 0);
+            return new MethodReturn(place, Math.Log(rr.vDouble).ToString(CRunner.cul), 0);
         }
     }
 }

@@ -24,7 +24,6 @@ namespace Dbasic.KeyWords.CMath
             if (this.CRunner.nextWord(false, ref place).Value == ",")
             {
                 place.WordI++;
-                rr = new RunReturn();
                 rr = this.CRunner.RunCode(place, false, true, ref locals);
                 place = rr.place;
 

@@ -14,8 +14,7 @@ namespace Dbasic.KeyWords.CMath
             RunReturn rr = CRunner.RunCode(place, false, true, ref locals);
             place = rr.place;
             place.WordI++;
-            double d = rr.vDouble;
-            return new MethodReturn(place, Math.Sin(d).ToString(CRunner.cul), 0);
+            return new MethodReturn(place, Math.Sin(rr.vDouble).ToString(CRunner.cul), 0);
         }
     }
 }

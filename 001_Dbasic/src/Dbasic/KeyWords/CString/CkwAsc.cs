@@ -10,13 +10,12 @@ namespace Dbasic.KeyWords.CString
         public override MethodReturn Method(Place place, ref Locals locals)
         {
             place.WordI++;
-            RunReturn cde = CRunner.RunCode(place, CkeyWords.STRING, true, ref locals);
-            place = cde.place;
+            RunReturn rr = CRunner.RunCode(place, STRING, true, ref locals);
+            place = rr.place;
 
             place.WordI++;
 
-            string s = cde.vString;
-            return new MethodReturn(place, ((int)s[0]).ToString(CRunner.cul), 0);
+            return new MethodReturn(place, ((int)rr.vString[0]).ToString(CRunner.cul), 0);
         }
     }
 }

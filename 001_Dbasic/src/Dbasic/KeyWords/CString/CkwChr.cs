@@ -10,14 +10,13 @@ namespace Dbasic.KeyWords.CString
         public override MethodReturn Method(Place place, ref Locals locals)
         {
             place.WordI++;
-            RunReturn cde = CRunner.RunCode(place, MATH, true, ref locals);
+            RunReturn rr = CRunner.RunCode(place, MATH, true, ref locals);
 
-            place = cde.place;
+            place = rr.place;
 
             place.WordI++;
 
-            double d = cde.vDouble;
-            return new MethodReturn(place, ((char)d).ToString(CRunner.cul), 0);
+            return new MethodReturn(place, ((char)rr.vDouble).ToString(CRunner.cul), 0);
         }
     }
 }

@@ -14,9 +14,8 @@ namespace Dbasic.KeyWords.CString
             place.WordI++;
             RunReturn rr = CRunner.RunCode(place, true, true, ref locals);
             place = rr.place;
-            string s = rr.vString;
             place.WordI++;
-            return new MethodReturn(place, s.ToLower(), 0);
+            return new MethodReturn(place, rr.vString.ToLower(), 0);
         }
     }
 }
