@@ -660,10 +660,10 @@ namespace Dbasic
 				string subName = "?????";
 				try
 				{
-					Place ppp = new Place(subsPlace.LineI - 1, 1);
+					Place headerPlace = new Place(subsPlace.LineI - 1, 1);
 					foreach (DictionaryEntry de in htSubs)
 					{
-						if (((Place)de.Value).Equals(ppp))
+						if (((Place)de.Value).Equals(headerPlace))
 						{
 							subName = (string)de.Key;
 							break;
@@ -707,8 +707,8 @@ namespace Dbasic
 				Cursor.Current = Cursors.Default;
 				if(htSubs.Contains("globals"))
 				{
-					Place placex = (Place)htSubs["globals"];
-					RunCode(placex,true,false,ref globals);
+					Place globalsPlace = (Place)htSubs["globals"];
+					RunCode(globalsPlace,true,false,ref globals);
 				}
 			}
 			catch(Exception ex)
@@ -984,11 +984,11 @@ namespace Dbasic
 			}
 		}
 
-		public Word nextWord(bool procceed, ref Place place)
+		public Word nextWord(bool proceed, ref Place place)
 		{
 			Line line = (Line)lines[place.LineI];
 			Word word;
-			if (procceed)
+			if (proceed)
 			{
 				place.WordI++;
 				word = (Word)line.words[place.WordI];

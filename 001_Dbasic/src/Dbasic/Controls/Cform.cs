@@ -517,7 +517,7 @@ namespace Dbasic.Controls
             RunReturn rr;
             string controlName,label;
             Color c;
-            CEnhancedForm add;
+            CEnhancedForm form;
             rr=CRunner.RunCode(place,true,true,ref locals);
             place=rr.place;
             controlName=rr.vString.ToLower();
@@ -527,15 +527,15 @@ namespace Dbasic.Controls
             label=rr.vString;
             c=Color.FromArgb(-1);
             place.WordI+=1;
-            add=new CEnhancedForm();
-            add.Visible=false;
-            CRunner.htControls.Add(controlName,new WrapControl(add,this));
-            add.name=controlName;
-            add.Text=label;
-            add.BackColor=c;
-            add.graphics.FillRectangle(new SolidBrush(add.BackColor),0,0,add.Width,add.Height);
-            add.Refresh();
-            AddEvents(add);
+            form=new CEnhancedForm();
+            form.Visible=false;
+            CRunner.htControls.Add(controlName,new WrapControl(form,this));
+            form.name=controlName;
+            form.Text=label;
+            form.BackColor=c;
+            form.graphics.FillRectangle(new SolidBrush(form.BackColor),0,0,form.Width,form.Height);
+            form.Refresh();
+            AddEvents(form);
             return new MethodReturn(place);
         }
         void MouseDown(object sender, System.Windows.Forms.MouseEventArgs e) {
@@ -636,21 +636,21 @@ namespace Dbasic.Controls
             }
         }
         public void ShortAdd(string s) {
-            CEnhancedForm add=new CEnhancedForm();
+            CEnhancedForm form=new CEnhancedForm();
             string name,label,picture;
             Color c;
             CBuildDesigner.FormGetProperties(s,out name,out label,out picture,out c);
-            add.name=name.ToLower();
-            add.Text=label;
-            add.BackColor=c;
-            add.Visible=false;
-            CRunner.htControls.Add(add.name,new WrapControl(add,this));
-            add.graphics.FillRectangle(new SolidBrush(add.BackColor),0,0,add.Width,add.Height);
+            form.name=name.ToLower();
+            form.Text=label;
+            form.BackColor=c;
+            form.Visible=false;
+            CRunner.htControls.Add(form.name,new WrapControl(form,this));
+            form.graphics.FillRectangle(new SolidBrush(form.BackColor),0,0,form.Width,form.Height);
             if(picture.Length>0){
-                LoadPicture(add,picture);
+                LoadPicture(form,picture);
             }
-            add.Refresh();
-            AddEvents(add);
+            form.Refresh();
+            AddEvents(form);
         }
         public void HideForm(object sender, System.ComponentModel.CancelEventArgs e) {
             if(sender==CRunner.mainForm){
