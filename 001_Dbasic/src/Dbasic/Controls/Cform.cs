@@ -17,13 +17,13 @@ namespace Dbasic.Controls
         {
             WrapControl wc=(WrapControl)CRunner.htControls[name];
             CEnhancedForm control;
-            Word v1;
+            Word word;
             string v;
             RunReturn rr;
             control = (CEnhancedForm)wc.control;
             place.WordI+=1;
-            v1 = CRunner.nextWord(true, ref place);
-            v=v1.Value;
+            word = CRunner.nextWord(true, ref place);
+            v=word.Value;
             if(assign){place.WordI+=1;}
             switch(v){
                 case "show":
@@ -90,8 +90,8 @@ namespace Dbasic.Controls
                     control.cancelClose=true;
                     return new MethodReturn(place);
                 case "loadpicture"://loadpicture
-                    v1=CRunner.GetWord(place.LineI,place.WordI);
-                    if(v1.Value!="("){CRunner.ThrowError("Missing \"(\"",place.LineI);}
+                    word=CRunner.GetWord(place.LineI,place.WordI);
+                    if(word.Value!="("){CRunner.ThrowError("Missing \"(\"",place.LineI);}
                     rr=CRunner.RunCode(place,true,true,ref locals);
                     place=rr.place;
                     if(rr.vString.Length==0){
@@ -174,7 +174,7 @@ namespace Dbasic.Controls
             int x1,y1,x2,y2;
             Color c;
             Rectangle ar;
-            Word v1;
+            Word word;
             rr=CRunner.RunCode(place,false,true,ref locals);
             place=rr.place;
             x1=(int)rr.vDouble;
@@ -196,8 +196,8 @@ namespace Dbasic.Controls
                              Math.Abs(x2-x1),Math.Abs(y2-y1));
             if(CRunner.nextWord(false,ref place).Value==","){
                 place.WordI+=1;
-                v1=CRunner.nextWord(true,ref place);
-                switch(v1.Value.ToLower()){
+                word=CRunner.nextWord(true,ref place);
+                switch(word.Value.ToLower()){
                     case "b":
                         using(Pen pen=new Pen(c))
                         g.DrawRectangle(
