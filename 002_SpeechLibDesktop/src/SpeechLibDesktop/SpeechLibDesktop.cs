@@ -157,7 +157,7 @@ namespace SpeechLibDesktop{
     
 
     // event StartedSpeaking
-    private void StartedEvent(int i, object o)
+    private void StartedEvent(int streamNumber, object streamPosition)
     {
       if(startedSpeakingHandler != null)
 	  {
@@ -168,7 +168,7 @@ namespace SpeechLibDesktop{
 	  
 	  
     // event EndedSpeaking    
-    private void EndedEvent(int i, object o)
+    private void EndedEvent(int streamNumber, object streamPosition)
     {
       if(endedSpeakingHandler != null)
 	  {
@@ -179,7 +179,7 @@ namespace SpeechLibDesktop{
 	  
 	  
     // event EndedSentence    
-    private void SentenceEvent(int i, object o, int j, int k)
+    private void SentenceEvent(int streamNumber, object streamPosition, int characterPosition, int length)
     {
       if(endedSentenceHandler != null)
 	  {
@@ -189,7 +189,7 @@ namespace SpeechLibDesktop{
 	  
 	  
     // event EndedWord    
-    private void WordEvent(int i, object o, int j, int k)
+    private void WordEvent(int streamNumber, object streamPosition, int characterPosition, int length)
     {
       if(endedWordHandler != null)
 	  {
