@@ -72,14 +72,14 @@ namespace Dbasic.KeyWords
                 }
                 else
                 {
-                    string wN;
+                    string branchName;
                     for (int j = 1; j < max; )
                     {
 
-                        wN = (string)this.CRunner.alGotoWords[i + j];
+                        branchName = (string)this.CRunner.alGotoWords[i + j];
                         place = (Place)this.CRunner.alGotoWords[i + j + 1];
                         j = j + 2;
-                        switch (wN)
+                        switch (branchName)
                         {
                             case "else if":
                                 blnCond = this.CRunner.Condition(ref place, ref locals);

@@ -18,14 +18,14 @@ namespace Dbasic.KeyWords
             string selectValue = rr.vString;
 
             Word.WordType selectWordType = rr.word.wordType;
-            string wN;
+            string branchName;
             string caseValue;
             for (int j = 1; j < max; )
             {
-                wN = (string)this.CRunner.alGotoWords[i + j];
+                branchName = (string)this.CRunner.alGotoWords[i + j];
                 place=(Place)this.CRunner.alGotoWords[i + j + 1];
                 j = j + 2;
-                if (wN == "end select") break;
+                if (branchName == "end select") break;
 
                 while (true)
                 {
